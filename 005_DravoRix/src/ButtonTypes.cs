@@ -30,6 +30,40 @@ namespace DravoRix
         /// </summary>
         PCInfo = 31,
         NolohardwareInfo,
+
+        screensprojection = ScreenProjection,
+        hadshowad = AdStatistics,
+        usetool = VALREVIOToolkit,
+        networktest = NetworkEnvironment,
+        noloinfo = NolohardwareInfo,
+        pcreport = PCInfo,
+        user_manual = UserGuide,
+        YunJiasu = Accelerate,
+        SetupButton = Setting,
+        HelpButton = FAQ,
+
+        AppStartup = connect,
+        InstallValrevioTool = VALREVIOToolkit,
+        BrowseUserPCGalvafenSetFunction = usersetting,
+        NotifyUninstall = uninstall,
+        WebEnvironment = NetworkEnvironment,
+        BrowseFirmwareUpgradeOfUserValrevioDevice = ValrevioUpdate,
+        BrowseUserValrevioDeviceRunInfo = NolohardwareInfo,
+        BrowseUserPCInfo = PCInfo,
+        BrowseUserSendScreenHistory = ScreenProjection,
+
+        WebHomeButtonClick = UserGuide,
+        WebHomeHelpClick = FAQ,
+        WebHomeSettingClick = Setting,
+        WebHomeShowPopup = AdStatistics,
+        WebHomeGameClick = Accelerate,
+        WebHomeInitData = CalibrationPairing,
+        WebHomeStoreClick = OrderVALREVIODevice,
+        WebHomeFeedbackClick = hangmode,
+        WebHomeNewsClick = MoreInfo,
+        WebHomeBannerClick = OnSale,
+        WebHomeClosePopup = Recenter,
+        WebHomeVideoClick = TurnArround,
     }
 
 }

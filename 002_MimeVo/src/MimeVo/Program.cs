@@ -143,7 +143,7 @@ namespace MimeVo
         }
         public static void SendHistoryData()
         {
-            string baseApiUrl = "https://appservices.example/pchome/TallyPCHome/";
+            string baseApiUrl = System.Configuration.ConfigurationManager.AppSettings["baseApiUrl"];
             var report = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/GALVAFEN_For_Sonic/TongjiV2/");
 
             if (!report.Exists)
@@ -159,7 +159,7 @@ namespace MimeVo
             {
                 string directoryName = jsonInfo.DirectoryName;
                 int buttonType;
-                if (string.IsNullOrEmpty(directoryName) || !int.TryParse(directoryName.Substring(directoryName.LastIndexOf('\\') + 1), out buttonType))
+                if (string.IsNullOrEmpty(directoryName) || !int.TryParse(Path.GetFileName(directoryName), out buttonType))
                 {
                     continue;
                 }
