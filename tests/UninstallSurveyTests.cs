@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json;
+using UninstallSurvey;
+using Xunit;
+
+namespace Tests
+{
+    public class UninstallSurveyTests
+    {
+        static string SurveyJson()
+        {
+            return JsonConvert.SerializeObject(new UninstallReason
+            {
+                userid = "000",
+                macip = "00:11:22:33:44:55",
+                buttontype = 9.ToString(),
+                totalid = "1700000000001122334455",
+                reasonbuttontype = "1,3,7",
+                other = "too slow",
+            });
+        }
+
+        [Fact]
+        public void DesEncrypt_RoundTripsTheSurveyJson()
+        {
+            string json = SurveyJson();
+            byte[] hex = DESEncrypt.DesEncrypt(json);
+
+            Assert.Equal(json, DESEncrypt.DesDecrypt(DESEncrypt.StrToHexByte(Encoding.ASCII.GetString(hex))));
+        }
+
+        [Fact]
+        public void StrToHexByte_SkipsSpacesAndRejectsAnOddLength()
+        {
+            Assert.Equal(new byte[] { 0x0A, 0xFF, 0x10 }, DESEncrypt.StrToHexByte("0A ff 10"));
+            Assert.Equal("0AFF10", DESEncrypt.ByteToHexStr(new byte[] { 0x0A, 0xFF, 0x10 }));
+            Assert.Throws<FormatException>(() => DESEncrypt.StrToHexByte("0AF"));
+        }
+
+        [Fact]
+        public void TheSurveyPostIsAcceptedByTheStatisticsServer()
+        {
+            string received = Path.GetTempFileName();
+            var server = new StatServer.Program("http://127.0.0.1:18089/", received);
+            server.Start();
+            try
+            {
+                var client = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:18089/survey/TallyPCHome/") };
+                var response = client.PostAsync("saveTallyUninstallButtonMsg", new ByteArrayContent(DESEncrypt.DesEncrypt(SurveyJson()))).Result;
+                string reply = DESEncrypt.DesDecrypt(DESEncrypt.StrToHexByte(response.Content.ReadAsStringAsync().Result));
+
+                Assert.Equal("0000", JsonConvert.DeserializeObject<DravoRix.ResponseBase>(reply).ResponseCode);
+                Assert.Contains("\"reasonbuttontype\":\"1,3,7\"", File.ReadAllText(received));
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+    }
+}
