@@ -9,5 +9,11 @@ namespace GALVAFEN
 
         }
         public static readonly ILog Loginfo = LogManager.GetLogger("loginfo");
+        public static readonly ILog Logerror = LogManager.GetLogger("logerror");
+
+        public static void WriteLog(string info, System.Exception ex)
+        {
+            Logerror.Error(info, ex);
+        }
     }
 }

@@ -16,7 +16,7 @@ namespace GALVAFEN
     using GALVAFEN.DataRecords;
     using GALVAFEN.RemoteDisplay;
     using GALVAFEN.Utils;
-    using NoloWpfCommon;
+    using ValrevioWpfCommon;
 
     /// <summary>
     /// App.xaml 的交互逻辑
@@ -95,7 +95,7 @@ namespace GALVAFEN
                 FireWallHelper.NetFwAddApps(CommonHelper.ExeName, AppDomain.CurrentDomain.BaseDirectory + "BeldeRix.exe");
                 // The path is built by concatenation, so GetSteamPath must return a value ending
                 // in a separator.
-                FireWallHelper.NetFwAddApps("VR Server", NoloWpfCommon.CommonFun.GetSteamPath() + "steamapps\\common\\steamvr\\bin\\win64\\vrserver.exe");
+                FireWallHelper.NetFwAddApps("VR Server", ValrevioWpfCommon.CommonFun.GetSteamPath() + "steamapps\\common\\steamvr\\bin\\win64\\vrserver.exe");
 
                 // 添加入站端口规则
                 FireWallHelper.NetFwAddPorts(NetFwTypeLib.NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_UDP,

@@ -24,7 +24,7 @@ using GALVAFEN.DataMode;
 using GALVAFEN.Model;
 using GALVAFEN.Properties;
 using DravoRix;
-using NoloWpfCommon;
+using ValrevioWpfCommon;
 
 namespace GALVAFEN
 {
@@ -209,7 +209,7 @@ namespace GALVAFEN
                 return "华为VR2";
             }
 
-            if (edt == EDevType.eHuaweiGlass)
+            if (edt == EDevType.eGalvorioGlass)
             {
                 return "有线HuaweiGlass";
             }
@@ -231,34 +231,34 @@ namespace GALVAFEN
         {
             if (edt == EDevType.ePSVRDevice)
             {
-                return EquipmentTypes.ePSVRDevice;
+                return EquipmentTypes.PSVR;
             }
 
             if (edt == EDevType.eUSBDevice)
             {
-                return EquipmentTypes.eUSBDevice;
+                return EquipmentTypes.VR2;
             }
 
-            if (edt == EDevType.eHuaweiGlass)
+            if (edt == EDevType.eGalvorioGlass)
             {
-                return EquipmentTypes.eHuaweiGlass;
+                return EquipmentTypes.YouxianVRGlass;
             }
 
             if (edt == EDevType.eSonic)
             {
-                return EquipmentTypes.eSonic;
+                return EquipmentTypes.YouxianSonic;
             }
 
             if (edt == EDevType.eCMCCCM1)
             {
-                return EquipmentTypes.eCMCCCM1;
+                return EquipmentTypes.YouxianCMCCCM1;
             }
 
-            // Any other type falls back to eHuaweiGlass.
-            return EquipmentTypes.eHuaweiGlass;
+            // Any other type falls back to YouxianVRGlass.
+            return EquipmentTypes.YouxianVRGlass;
         }
 
-        public static NoloInterfaceCLI cli { set; get; }
+        public static ValrevioInterfaceCLI cli { set; get; }
 
         /// <summary>
         /// 根据进程名结束进程
@@ -1756,7 +1756,7 @@ namespace GALVAFEN
                 return "DpnSDKService";
             }
 
-            if (Process.GetProcessesByName("MixedRealityPortal.Brokered.exe").Length != 0)
+            if (Process.GetProcessesByName("MixedRealityPortal.Brokered").Length != 0)
             {
                 return "Microsoft MixedReality";
             }
@@ -1764,7 +1764,7 @@ namespace GALVAFEN
             return null;
         }
 
-        public static bool KillNoloServer()
+        public static bool KillValrevioServer()
         {
             try
             {

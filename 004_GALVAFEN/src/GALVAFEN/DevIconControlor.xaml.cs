@@ -60,7 +60,7 @@ namespace GALVAFEN
             _CurrentEnergy = 0;
         }
 
-        public OBTAVEX.ENoloDeviceType Devicetype { get; set; } = OBTAVEX.ENoloDeviceType.eHmd;
+        public OBTAVEX.EValrevioDeviceType Devicetype { get; set; } = OBTAVEX.EValrevioDeviceType.eHmd;
         int _CurrentEnergy;
         bool m_IsZhilian = false;
         public int CurrentEnergy
@@ -79,10 +79,10 @@ namespace GALVAFEN
                     CurrentDianliang = value;
                     // Head devices, and any device while m_IsZhilian is set, show no level. The
                     // head label is changed only for head types.
-                    if (Devicetype == OBTAVEX.ENoloDeviceType.eHmd || Devicetype == OBTAVEX.ENoloDeviceType.eCv1HeadAir || m_IsZhilian)
+                    if (Devicetype == OBTAVEX.EValrevioDeviceType.eHmd || Devicetype == OBTAVEX.EValrevioDeviceType.eCv1HeadAir || m_IsZhilian)
                     {
                         imgDianliang.Visibility = Visibility.Hidden;
-                        if (Devicetype == OBTAVEX.ENoloDeviceType.eHmd || Devicetype == OBTAVEX.ENoloDeviceType.eCv1HeadAir)
+                        if (Devicetype == OBTAVEX.EValrevioDeviceType.eHmd || Devicetype == OBTAVEX.EValrevioDeviceType.eCv1HeadAir)
                             tbsbdl.Text = this.FindResource("StrStatusPageHead").ToString();
                         ToolTipDianliang = this.FindResource("v19wuxuchongdian").ToString();
                     }
@@ -147,15 +147,15 @@ namespace GALVAFEN
             {
                 switch (Devicetype)
                 {
-                    case OBTAVEX.ENoloDeviceType.eHmd:
-                    case OBTAVEX.ENoloDeviceType.eCv1HeadAir:
+                    case OBTAVEX.EValrevioDeviceType.eHmd:
+                    case OBTAVEX.EValrevioDeviceType.eCv1HeadAir:
                         strImgPath = "PC1.16-191112/" + "86x86-head-air-cv1-gray.png";
                         break;
-                    case OBTAVEX.ENoloDeviceType.eLeftController:
-                    case OBTAVEX.ENoloDeviceType.eRightController:
+                    case OBTAVEX.EValrevioDeviceType.eLeftController:
+                    case OBTAVEX.EValrevioDeviceType.eRightController:
                         strImgPath = "PC1.16-191112/" + "86x86-controller-gray.png";
                         break;
-                    case OBTAVEX.ENoloDeviceType.eBaseStation:
+                    case OBTAVEX.EValrevioDeviceType.eBaseStation:
                         strImgPath = "PC1.16-191112/" + "86x86-base-gray.png";
                         break;
                     default:
@@ -167,17 +167,17 @@ namespace GALVAFEN
             {
                 switch (Devicetype)
                 {
-                    case OBTAVEX.ENoloDeviceType.eHmd:
+                    case OBTAVEX.EValrevioDeviceType.eHmd:
                         strImgPath = "PC1.16-191112/" + "86x86-head-cv1-white.png";
                         break;
-                    case OBTAVEX.ENoloDeviceType.eLeftController:
-                    case OBTAVEX.ENoloDeviceType.eRightController:
+                    case OBTAVEX.EValrevioDeviceType.eLeftController:
+                    case OBTAVEX.EValrevioDeviceType.eRightController:
                         strImgPath = "PC1.16-191112/" + "86x86-controller-white.png";
                         break;
-                    case OBTAVEX.ENoloDeviceType.eBaseStation:
+                    case OBTAVEX.EValrevioDeviceType.eBaseStation:
                         strImgPath = "PC1.16-191112/" + "86x86-base-white.png";
                         break;
-                    case OBTAVEX.ENoloDeviceType.eCv1HeadAir:
+                    case OBTAVEX.EValrevioDeviceType.eCv1HeadAir:
                         strImgPath = "PC1.16-191112/" + "86x86-head-air-white.png";
                         break;
                 }

@@ -189,7 +189,7 @@ namespace GALVAFEN
                     m_CheckSteamVrRunning.Start();
                     ValrevioDevice.SetHeadOriginPosition(1000f, 1000f, 1000f);
                     EDriverError result = TheApp.TheDriverManager.InstallDriver(CurrentType);
-                    if (result != EDriverError.OK)
+                    if (result != EDriverError.eSuccess)
                     {
                         LogHelper.Loginfo.Info("写入驱动路径失败" + result.ToString());
                         return;
@@ -199,7 +199,7 @@ namespace GALVAFEN
 
                     // PSVR and Huawei glass need screen mode 2 (the log calls it extended screen).
                     // A failure here is logged and the connect continues.
-                    if (m_USBManager.m_EUType == EDevType.ePSVRDevice || m_USBManager.m_EUType == EDevType.eHuaweiGlass)
+                    if (m_USBManager.m_EUType == EDevType.ePSVRDevice || m_USBManager.m_EUType == EDevType.eGalvorioGlass)
                     {
                         try
                         {
@@ -313,7 +313,7 @@ namespace GALVAFEN
         }
 
         /// <summary>
-        /// Runs on the UI thread. eDeviceUNKOWN means unplugged and removes the first USB entry.
+        /// Runs on the UI thread. eUnknown means unplugged and removes the first USB entry.
         /// Any other type becomes the static CurrentType that ConnectUseDevice installs a driver
         /// for.
         /// </summary>
@@ -324,7 +324,7 @@ namespace GALVAFEN
                 LogHelper.Loginfo.Info($"0817---1----{eDevType}");
                 LogHelper.Loginfo.Info("设备为" + eDevType.ToString());
                 string strShowName = "";
-                if (eDevType != EDevType.eDeviceUNKOWN)
+                if (eDevType != EDevType.eUnknown)
                 {
                     EWifiRemoteDevType eWifiDevType = EWifiRemoteDevType.eUnkown;
                     CurrentType = eDevType;
@@ -353,7 +353,7 @@ namespace GALVAFEN
                         WifiDevType = eWifiDevType,
                         StrValrevioDevIP = "127.0.0.1",
                         ALVRVersion = 18,
-                        PNS = new DataMode.PhoneNameStruct() { channel = "Sonic", ALVRcode = "18", valrevioSupport = "1" }
+                        PNS = new DataMode.PhoneNameStruct() { channel = "Sonic", ALVRcode = "18", noloSupport = "1" }
                     };
                     OnDevUpdate(info);
                 }
@@ -385,7 +385,7 @@ namespace GALVAFEN
             if (!CommonFun.BVrServerRunning())
             {
                 EDriverError result = TheApp.TheDriverManager.InstallDriver(EDevType.eWifiDevice);
-                if (result != EDriverError.OK)
+                if (result != EDriverError.eSuccess)
                 {
                     LogHelper.Loginfo.Info("OnLoaded InstallDriver Error:" + result);
                 }
@@ -1525,7 +1525,7 @@ namespace GALVAFEN
 
                 // The environment check result is only logged; it never blocks the connect.
                 EEnvErrorType EEnvErroeType = m_EnvDetection.Detection();
-                if (EEnvErroeType != EEnvErrorType.eOk)
+                if (EEnvErroeType != EEnvErrorType.ENoError)
                 {
                     LogHelper.Loginfo.Info(EEnvErroeType.ToString());
                 }
@@ -1571,7 +1571,7 @@ namespace GALVAFEN
                     }
                 }
                 EEnvErrorType EEnvErroeType = m_EnvDetection.Detection();
-                if (EEnvErroeType != EEnvErrorType.eOk)
+                if (EEnvErroeType != EEnvErrorType.ENoError)
                 {
                     LogHelper.Loginfo.Info(EEnvErroeType.ToString());
                 }
@@ -1693,7 +1693,7 @@ namespace GALVAFEN
             SteamVRSettingManager.CheckMutiHandDriver();
             SteamVRSettingManager.CheckEnableValrevioHand();
             EDriverError result = TheApp.TheDriverManager.InstallDriver(EDevType.eWifiDevice);
-            if (result != EDriverError.OK)
+            if (result != EDriverError.eSuccess)
             {
                 LogHelper.Loginfo.Info("OnConnectUnityClicked InstallDriver Error:" + result);
             }

@@ -85,14 +85,14 @@ namespace GALVAFEN {
             theMainPage.Dispose();
 
             //取消置顶
-            OBTAVEX.NoloDevice.StopFixTopWndAlpha();
+            OBTAVEX.ValrevioDevice.StopFixTopWndAlpha();
 
             LogHelper.Loginfo.Info(string.Format("关闭程序 2/{0} ", max));
             bool isExits = false;
             // Process names are compared case-insensitively. If the user confirms, only the first
             // matching process is killed.
             foreach (Process p in Process.GetProcesses()) {
-                if (p.ProcessName.ToUpper() == "NOLO_UPDATE") {
+                if (p.ProcessName.ToUpper() == "VALREVIO_UPDATE") {
                     isExits = true;
                     break;
                 }
@@ -105,7 +105,7 @@ namespace GALVAFEN {
                 if (win.ShowDialog().Value) {
                     try {
                         foreach (Process p in Process.GetProcesses()) {
-                            if (p.ProcessName.ToUpper() == "NOLO_UPDATE") {
+                            if (p.ProcessName.ToUpper() == "VALREVIO_UPDATE") {
                                 p.Kill();
                                 break;
                             }
@@ -195,7 +195,7 @@ namespace GALVAFEN {
                 // This is persisted by the Save below, so the close prompt is not shown again.
                 Properties.Settings.Default.FirstClose = false;
                 LogHelper.Loginfo.Info(string.Format("关闭程序 5.11 / 5.{0} ", max));
-                TheApp.TheNoloManager.StopNoloDevice(); // 理论上我们应该需要停止外设（设备）
+                TheApp.TheValrevioManager.StopNoloDevice(); // 理论上我们应该需要停止外设（设备）
                 LogHelper.Loginfo.Info(string.Format("关闭程序 5.12 / 5.{0} ", max));
                 saveTallyGalvaFen.Setpackage();
                 TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.CloseSave();
@@ -237,7 +237,7 @@ namespace GALVAFEN {
             EnableWndProc();
             CheckSteamDrivers();
             SteamVRSettingManager.CheckMutiHandDriver();
-            SteamVRSettingManager.CheckEnableNoloHand();
+            SteamVRSettingManager.CheckEnableValrevioHand();
             LogHelper.Loginfo.Info("MainWindowLoaded结束");
             ToolWnd.CreateInstance();
             theMainPage.UserGuidStart += TheMainPage_UserGuidStart;
@@ -270,8 +270,8 @@ namespace GALVAFEN {
             // access.
             System.Threading.ThreadPool.QueueUserWorkItem(o => {
                 try {
-                    if (Directory.Exists(NoloWpfCommon.CommonFun.GetSteamPath() + "steamapps\\common\\SteamVR\\drivers")) {
-                        DirectoryInfo info = new DirectoryInfo(NoloWpfCommon.CommonFun.GetSteamPath() + "steamapps\\common\\SteamVR\\drivers");
+                    if (Directory.Exists(ValrevioWpfCommon.CommonFun.GetSteamPath() + "steamapps\\common\\SteamVR\\drivers")) {
+                        DirectoryInfo info = new DirectoryInfo(ValrevioWpfCommon.CommonFun.GetSteamPath() + "steamapps\\common\\SteamVR\\drivers");
                         DirectoryInfo[] dirs = info.GetDirectories();
                         bool show = false;
                         string names = "";
@@ -619,7 +619,7 @@ namespace GALVAFEN {
 
                 //复制\steam\logs\vrserver.txt文件到临时目录
                 try {
-                    string temp = NoloWpfCommon.CommonFun.GetSteamPath() + @"logs\vrserver.txt";
+                    string temp = ValrevioWpfCommon.CommonFun.GetSteamPath() + @"logs\vrserver.txt";
                     if (File.Exists(temp)) {
                         FileInfo fileInfo = new FileInfo(temp);
                         string temp2 = Path.Combine(appDir, "vrserver.txt");
@@ -660,7 +660,22 @@ namespace GALVAFEN {
             }
         }
 
+        /// <summary>
+        /// The hint tour: one step under the tutorial button, the help button and the user-manual
+        /// button, with the texts of the string resources.
+        /// </summary>
         private void ShowGuid() {
+            string back = FindResource("GuidBack").ToString();
+            list = new List<Utils.GuidVo> {
+                new Utils.GuidVo { Content = FindResource("GuidStep1").ToString(), BtnLeftContent = back, BtnContent = FindResource("GuidNext").ToString() },
+                new Utils.GuidVo { Content = FindResource("GuidStep2").ToString(), BtnLeftContent = back, BtnContent = FindResource("GuidNext").ToString() },
+                new Utils.GuidVo { Content = FindResource("GuidStep3").ToString(), BtnLeftContent = back, BtnContent = FindResource("GuidDone").ToString() },
+            };
+            index = 0;
+            can.Children.Clear();
+            bor.Visibility = Visibility.Visible;
+            can.Visibility = Visibility.Visible;
+            show(1, list[0].Content, list[0].BtnLeftContent, list[0].BtnContent);
         }
 
         /// <summary>

@@ -3,9 +3,7 @@ using System.Net.NetworkInformation;
 using NetFwTypeLib;
 using Microsoft.Win32;
 using GALVAFEN.CoreFiles;
-using WindowsFirewallHelper;
 using System.Windows;
-using Valve.VR;
 
 namespace GALVAFEN.CoreFiles
 {

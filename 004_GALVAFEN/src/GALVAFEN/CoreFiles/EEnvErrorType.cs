@@ -6,7 +6,6 @@ using System.Net.NetworkInformation;
 using System.ServiceProcess;
 using System.Windows;
 using System.Windows.Forms;
-using WindowsFirewallHelper;
 
 namespace GALVAFEN.CoreFiles
 {

@@ -23,6 +23,8 @@ namespace GALVAFEN.DataMode
     {
         eUnkown =0,
 
+        eDefault = -1,
+
         eXiaoMiVR=1,//1
 
         ePicoVR=2,//2

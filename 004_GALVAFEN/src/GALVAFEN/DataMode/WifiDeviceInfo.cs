@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight;
 using Newtonsoft.Json;
 using GALVAFEN.CoreFiles;
-using GALVAFEN.UI.Pages;
 using DravoRix;
 using System;
 using System.Collections.Generic;
@@ -50,7 +49,7 @@ namespace GALVAFEN.DataMode
         {
             // IP and timestamp are set before parsing, so they are kept even if the JSON cannot be
             // read.
-            this.StrNoloDevIP = phoneIP;
+            this.StrValrevioDevIP = phoneIP;
             this.ALVRVersion = 1;
             // Stores DateTime ticks (100 ns units), not milliseconds, and IsTimeValid depends on
             // that.
@@ -99,7 +98,7 @@ namespace GALVAFEN.DataMode
         /// Any non-empty noloSupport value counts as supported, not only "1". Throws if PNS is
         /// null.
         /// </summary>
-        public bool bNOLOSuport()
+        public bool bVALREVIOSuport()
         {
             if (string.IsNullOrEmpty(this.PNS.noloSupport))
             {
@@ -187,11 +186,11 @@ namespace GALVAFEN.DataMode
             }
             else if (this.PNS.device.Contains("Skyworth VR"))
             {
-                this.WifiDevType = EWifiRemoteDevType.eChuangWeiVR;
+                this.WifiDevType = EWifiRemoteDevType.eTeltaFenVR;
             }
             else if (this.PNS.device.Contains("Skyworth-S1"))
             {
-                this.WifiDevType = EWifiRemoteDevType.eChuangWeiS1;
+                this.WifiDevType = EWifiRemoteDevType.eTeltaFenS1;
             }
             else if (this.PNS.device.Contains("V901"))
             {
@@ -219,11 +218,11 @@ namespace GALVAFEN.DataMode
             }
             else if (this.PNS.device.Contains("HUAWEI"))
             {
-                WifiDevType = EWifiRemoteDevType.eHuaWeiGlass;
+                WifiDevType = EWifiRemoteDevType.eGalvoRioGlass;
             }
             else if (this.PNS.device.StartsWith("NOLO-X1") || this.PNS.device.StartsWith("JVA2"))
             {
-                WifiDevType = EWifiRemoteDevType.eNoloX1;
+                WifiDevType = EWifiRemoteDevType.eValrevioX1;
             }
 
             StrShowName = GetDevItemName();
@@ -270,7 +269,7 @@ namespace GALVAFEN.DataMode
                     PhoneNames = Application.Current.Resources["eDaPengVR"]
                         as String;
                     break;
-                case EWifiRemoteDevType.eChuangWeiVR:
+                case EWifiRemoteDevType.eTeltaFenVR:
                     PhoneNames = Application.Current.Resources["eChuangWeiVR"]
                         as String;
                     break;
@@ -278,7 +277,7 @@ namespace GALVAFEN.DataMode
                     PhoneNames = Application.Current.Resources["eCWV901"]
                         as String;
                     break;
-                case EWifiRemoteDevType.eChuangWeiS1:
+                case EWifiRemoteDevType.eTeltaFenS1:
                     PhoneNames = Application.Current.Resources["eChuangWeiS1"].ToString();
                     break;
                 case EWifiRemoteDevType.eAiQiYiVR:
@@ -287,10 +286,10 @@ namespace GALVAFEN.DataMode
                 case EWifiRemoteDevType.eIdealens:
                     PhoneNames = "IDEALENS K4";
                     break;
-                case EWifiRemoteDevType.eHuaWeiGlass:
+                case EWifiRemoteDevType.eGalvoRioGlass:
                     PhoneNames = PNS.device;
                     break;
-                case EWifiRemoteDevType.eNoloX1:
+                case EWifiRemoteDevType.eValrevioX1:
                     PhoneNames = "NOLO-X1";
                     break;
                 case EWifiRemoteDevType.eSonic:
@@ -308,7 +307,7 @@ namespace GALVAFEN.DataMode
         }
 
 
-        public string StrNoloDevIP { get; set; }
+        public string StrValrevioDevIP { get; set; }
 
         /// <summary>
         /// 客户端的IP
@@ -333,7 +332,7 @@ namespace GALVAFEN.DataMode
         /// </summary>
         public override string ToString()
         {
-            return this.StrNoloDevIP;
+            return this.StrValrevioDevIP;
         }
     }
 

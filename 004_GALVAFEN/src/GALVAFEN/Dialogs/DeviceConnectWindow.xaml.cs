@@ -1,14 +1,11 @@
 using System.Windows;
-using NetworkConnect.Script;
 using OBTAVEX;
 using GALVAFEN.CoreFiles;
 using GALVAFEN.DataMode;
 using System.Windows.Threading;
 using GalaSoft.MvvmLight.Ioc;
-using GALVAFEN.UserService;
 using System.Windows.Controls;
 using GALVAFEN.DataRecords;
-using GALVAFEN.DataAccess;
 
 namespace GALVAFEN.Dialogs
 {

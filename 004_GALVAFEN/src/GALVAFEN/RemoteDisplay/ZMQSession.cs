@@ -319,13 +319,13 @@ namespace GALVAFEN.RemoteDisplay
                         { "alvrPort", ServerConfig.Instance.DriverConfig.listenPort }
                     });
                     var res = JObject.Parse(CommonHelper.cli.SendDirect("0219", zmqReq));
-                    return false;
+                    return true;
                 }
                 catch (Exception)
                 {
 
                 }
-                return true;
+                return false;
             });
         }
 

@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 using GALVAFEN.CoreFiles;
 using GALVAFEN.DataRecords;
 using GALVAFEN.Pages;
-using NoloWpfCommon;
+using ValrevioWpfCommon;
 using System;
 using System.Threading.Tasks;
 using System.Windows;

@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using GALVAFEN.CoreFiles;
 using GALVAFEN.DataRecords;
-using NoloWpfCommon;
+using ValrevioWpfCommon;
 using System;
 
 namespace GALVAFEN.Utils

@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using NoloWpfCommon;
+using ValrevioWpfCommon;
 namespace GALVAFEN.Utils
 {
     class SaveTallyGame

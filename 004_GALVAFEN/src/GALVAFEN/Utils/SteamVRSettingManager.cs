@@ -4,7 +4,6 @@ using Newtonsoft.Json.Linq;
 using ValrevioWpfCommon;
 using GALVAFEN.Common;
 using GALVAFEN.DataMode;
-using GALVAFEN.Messengers;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

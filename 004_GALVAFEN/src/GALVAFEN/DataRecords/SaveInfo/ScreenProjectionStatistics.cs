@@ -3,8 +3,6 @@ using Newtonsoft.Json;
 using GALVAFEN.Common;
 using GALVAFEN.CoreFiles;
 using GALVAFEN.Model;
-using GALVAFEN.UI.CustomControls.CustomDialogs;
-using GALVAFEN.UI.Pages;
 using DravoRix;
 using System;
 using System.Collections.Generic;
@@ -118,7 +116,7 @@ namespace GALVAFEN.DataRecords.SaveInfo
         {
             buttontype = (int)ButtonTypes.screensprojection;
             totalid = DataStatistics.Instance.StatisticsTotalId;
-            macip = NoloWpfCommon.CommonFun.GetMacAddr();
+            macip = ValrevioWpfCommon.CommonFun.GetMacAddr();
             userid = DataStatistics.Instance.UserId;
             // Thresholds are read once, when the singleton is built, so a later change to
             // GlobalParameters does not reach these watchers.
@@ -186,7 +184,7 @@ namespace GALVAFEN.DataRecords.SaveInfo
         public void Start()
         {
             m_IsStart = true;
-            this.starttime = NoloWpfCommon.CommonFun.GetNowFullString();
+            this.starttime = ValrevioWpfCommon.CommonFun.GetNowFullString();
             Clear();
         }
 
@@ -206,7 +204,7 @@ namespace GALVAFEN.DataRecords.SaveInfo
                 this.bitrate = encfg.maxBitRate;
             }
             m_IsStart = false;
-            this.endtime = NoloWpfCommon.CommonFun.GetNowFullString();
+            this.endtime = ValrevioWpfCommon.CommonFun.GetNowFullString();
             Save();
         }
 
@@ -269,9 +267,9 @@ namespace GALVAFEN.DataRecords.SaveInfo
             {
                 buttontype = (int)ButtonTypes.hadshowad,
                 totalid = DataStatistics.Instance.StatisticsTotalId,
-                macip = NoloWpfCommon.CommonFun.GetMacAddr(),
+                macip = ValrevioWpfCommon.CommonFun.GetMacAddr(),
                 userid = DataStatistics.Instance.UserId,
-                showtime = NoloWpfCommon.CommonFun.GetNowFullString(),
+                showtime = ValrevioWpfCommon.CommonFun.GetNowFullString(),
             };
         }
     }
@@ -305,9 +303,9 @@ namespace GALVAFEN.DataRecords.SaveInfo
             return new ClickWithClose()
             {
                 totalid = DataStatistics.Instance.StatisticsTotalId,
-                macip = NoloWpfCommon.CommonFun.GetMacAddr(),
+                macip = ValrevioWpfCommon.CommonFun.GetMacAddr(),
                 userid = DataStatistics.Instance.UserId,
-                closetime = NoloWpfCommon.CommonFun.GetNowFullString(),
+                closetime = ValrevioWpfCommon.CommonFun.GetNowFullString(),
                 buttontype = (int)operation,
             };
         }
@@ -363,9 +361,9 @@ namespace GALVAFEN.DataRecords.SaveInfo
         public static void Initialize(ClickBase clickBase, ButtonTypes buttontype)
         {
             clickBase.totalid = DataStatistics.Instance.StatisticsTotalId;
-            clickBase.macip = NoloWpfCommon.CommonFun.GetMacAddr();
+            clickBase.macip = ValrevioWpfCommon.CommonFun.GetMacAddr();
             clickBase.userid = DataStatistics.Instance.UserId;
-            clickBase.clicktime = NoloWpfCommon.CommonFun.GetNowFullString();
+            clickBase.clicktime = ValrevioWpfCommon.CommonFun.GetNowFullString();
             clickBase.buttontype = (int)buttontype;
         }
     }
@@ -387,7 +385,7 @@ namespace GALVAFEN.DataRecords.SaveInfo
     /// <summary>
     /// 记录使用的工具 
     /// </summary>
-    public class ClickNOLOToolkit : ClickBase
+    public class ClickVALREVIOToolkit : ClickBase
     {
         public string toolname { get; set; }
 
@@ -401,9 +399,9 @@ namespace GALVAFEN.DataRecords.SaveInfo
         /// Starting a tool that is already pending replaces the pending record, and the earlier one
         /// is never saved.
         /// </summary>
-        public static ClickNOLOToolkit CreateStartInstance(string toolname)
+        public static ClickVALREVIOToolkit CreateStartInstance(string toolname)
         {
-            ClickNOLOToolkit ans = new ClickNOLOToolkit();
+            ClickVALREVIOToolkit ans = new ClickVALREVIOToolkit();
             Initialize(ans, ButtonTypes.usetool);
             ans.toolname = toolname;
             ans.closetime = "1970-01-01 08:00:00";
@@ -425,8 +423,8 @@ namespace GALVAFEN.DataRecords.SaveInfo
         {
             if (m_tookitStartDatas.ContainsKey(toolname))
             {
-                ClickNOLOToolkit data = m_tookitStartDatas[toolname];
-                data.closetime = NoloWpfCommon.CommonFun.GetNowFullString();
+                ClickVALREVIOToolkit data = m_tookitStartDatas[toolname];
+                data.closetime = ValrevioWpfCommon.CommonFun.GetNowFullString();
                 DataStatistics.Instance.SaveBase(data);
                 m_tookitStartDatas.Remove(toolname);
             }
@@ -436,7 +434,7 @@ namespace GALVAFEN.DataRecords.SaveInfo
         /// Static, so pending starts are shared across the process and keyed only by tool name. Two
         /// open sessions of one tool cannot be told apart.
         /// </summary>
-        public static Dictionary<string, ClickNOLOToolkit> m_tookitStartDatas = new Dictionary<string, ClickNOLOToolkit>();
+        public static Dictionary<string, ClickVALREVIOToolkit> m_tookitStartDatas = new Dictionary<string, ClickVALREVIOToolkit>();
     }
 
     /// <summary>
@@ -464,7 +462,7 @@ namespace GALVAFEN.DataRecords.SaveInfo
             {
                 this.totalid = DataStatistics.Instance.StatisticsTotalId;
                 this.userid = DataStatistics.Instance.UserId;
-                this.macip = NoloWpfCommon.CommonFun.GetMacAddr();            
+                this.macip = ValrevioWpfCommon.CommonFun.GetMacAddr();            
             }
             m_HasStarted = true;
             this.netdelay = item.NetDelay;
@@ -544,8 +542,8 @@ namespace GALVAFEN.DataRecords.SaveInfo
             this.m_IsStarted = true;
             this.totalid = DataStatistics.Instance.StatisticsTotalId;
             this.userid = DataStatistics.Instance.UserId;
-            this.macip = NoloWpfCommon.CommonFun.GetMacAddr();
-            this.clicktime = NoloWpfCommon.CommonFun.GetNowFullString();
+            this.macip = ValrevioWpfCommon.CommonFun.GetMacAddr();
+            this.clicktime = ValrevioWpfCommon.CommonFun.GetNowFullString();
             this.connecttype = conntype;
             this.hmdhardwareversion = null;
             this.hmdmaterialmessage = null;
@@ -617,20 +615,20 @@ namespace GALVAFEN.DataRecords.SaveInfo
             // Device type codes: 1 when no product is connected, 2 for eHmd, 3 for eCv1HeadAir.
             // Any other type leaves the previous value. The code is written to the instance held
             // by DataStatistics.
-            var ableconctype = OBTAVEX.NoloDevice.GetConnectedType();
-            if (OBTAVEX.NoloDevice.GetConnectedProductsType() == 0)
+            var ableconctype = OBTAVEX.ValrevioDevice.GetConnectedType();
+            if (OBTAVEX.ValrevioDevice.GetConnectedProductsType() == 0)
             {
-                DataStatistics.Instance.NoloHareware.nolodevicetype = 1;
+                DataStatistics.Instance.ValrevioHareware.nolodevicetype = 1;
             }
-            else if (ableconctype == OBTAVEX.ENoloDeviceType.eHmd)
+            else if (ableconctype == OBTAVEX.EValrevioDeviceType.eHmd)
             {
-                DataStatistics.Instance.NoloHareware.nolodevicetype = 2;
+                DataStatistics.Instance.ValrevioHareware.nolodevicetype = 2;
             }
             else
             {
-                if ((ableconctype == OBTAVEX.ENoloDeviceType.eCv1HeadAir))
+                if ((ableconctype == OBTAVEX.EValrevioDeviceType.eCv1HeadAir))
                 {
-                    DataStatistics.Instance.NoloHareware.nolodevicetype = 3;
+                    DataStatistics.Instance.ValrevioHareware.nolodevicetype = 3;
                 }
             }
 
@@ -667,7 +665,7 @@ namespace GALVAFEN.DataRecords.SaveInfo
             {
                 return;
             }
-            var result = await TheApp.TheNoloManager.QueryDeviceInfo(OBTAVEX.ENoloDeviceType.eHmd);
+            var result = await TheApp.TheValrevioManager.QueryDeviceInfo(OBTAVEX.EValrevioDeviceType.eHmd);
             if (result != null)
             {
                 hmdhardwareversion = result.HardwareVersion;
@@ -691,7 +689,7 @@ namespace GALVAFEN.DataRecords.SaveInfo
             {
                 return;
             }
-            var result = await TheApp.TheNoloManager.QueryDeviceInfo(OBTAVEX.ENoloDeviceType.eBaseStation);
+            var result = await TheApp.TheValrevioManager.QueryDeviceInfo(OBTAVEX.EValrevioDeviceType.eBaseStation);
             if (result != null)
             {
                 basehardwareversion = result.HardwareVersion;
@@ -712,7 +710,7 @@ namespace GALVAFEN.DataRecords.SaveInfo
             {
                 return;
             }
-            var result = await TheApp.TheNoloManager.QueryDeviceInfo(OBTAVEX.ENoloDeviceType.eLeftController);
+            var result = await TheApp.TheValrevioManager.QueryDeviceInfo(OBTAVEX.EValrevioDeviceType.eLeftController);
             if (result != null)
             {
                 lefthandhardwareversion = result.HardwareVersion;
@@ -733,7 +731,7 @@ namespace GALVAFEN.DataRecords.SaveInfo
             {
                 return;
             }
-            var result = await TheApp.TheNoloManager.QueryDeviceInfo(OBTAVEX.ENoloDeviceType.eRightController);
+            var result = await TheApp.TheValrevioManager.QueryDeviceInfo(OBTAVEX.EValrevioDeviceType.eRightController);
             if (result != null)
             {
                 righthandhardwareversion = result.HardwareVersion;

@@ -1,4 +1,3 @@
-using Microsoft.Practices.ServiceLocation;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 

@@ -1,0 +1,118 @@
+using System;
+
+namespace RenvoLor.Charts.Models
+{
+    /// <summary>
+    /// The base of the view models that describe what a chart shows.
+    /// </summary>
+    public abstract class BaseDataViewModel : SynchronousObject
+    {
+        public string Title { get; set; }
+    }
+
+    /// <summary>
+    /// Describes a property in the chart's settings panel.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public class PropertyDescriptionAttribute : Attribute
+    {
+        public PropertyDescriptionAttribute(string description)
+        {
+            Description = description;
+        }
+
+        public string Description { get; }
+
+        public string Category { get; set; }
+
+        public string SubCategory { get; set; }
+    }
+
+    /// <summary>
+    /// How a condition joins the ones before it.
+    /// </summary>
+    public enum ConditionSpliceTypes
+    {
+        And,
+        Or,
+    }
+
+    public enum ConditionJudgmentTypes
+    {
+        Equal,
+        NotEqual,
+        Greater,
+        GreaterOrEqual,
+        Less,
+        LessOrEqual,
+        Contains,
+    }
+
+    public enum SupportDataTypes
+    {
+        String,
+        Number,
+        Date,
+    }
+
+    public enum DateGranularitys
+    {
+        Year,
+        Month,
+        Day,
+        Hour,
+        Minute,
+        Second,
+    }
+
+    public enum PercenptionTypes
+    {
+        None,
+        Percent,
+    }
+
+    public enum CountModes
+    {
+        None,
+        Sum,
+        Count,
+        Average,
+        Max,
+        Min,
+    }
+
+    public enum OrderTypes
+    {
+        None,
+        Ascending,
+        Descending,
+    }
+
+    public enum LevelTypes
+    {
+        None,
+        Parent,
+        Child,
+    }
+
+    public enum UserTypes
+    {
+        None,
+        XAxis,
+        YAxis,
+    }
+
+    public enum QueryTypes
+    {
+        None,
+        Group,
+        Measure,
+    }
+
+    /// <summary>
+    /// Where a column's data comes from.
+    /// </summary>
+    public class EndpointInfo
+    {
+    }
+}
