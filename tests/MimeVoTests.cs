@@ -6,15 +6,15 @@ using Xunit;
 
 namespace Tests
 {
+    [Collection("AppData")]
     public class MimeVoTests
     {
         [Fact]
         public void SendHistoryData_UploadsKnownRecords_DeletesAccepted_KeepsRejectedUnknownAndDropsOld()
         {
-            string home = Path.Combine(Path.GetTempPath(), "mimevo-" + Guid.NewGuid().ToString("N"));
-            string received = Path.Combine(home, "received.jsonl");
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
-            string root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GALVAFEN_For_Sonic", "TongjiV2");
+            AppDataFixture.ClearStatistics();
+            string received = Path.GetTempFileName();
+            string root = AppDataFixture.StatisticsRoot;
             Func<int, string, string> write = (folder, json) =>
             {
                 string dir = Path.Combine(root, folder.ToString());

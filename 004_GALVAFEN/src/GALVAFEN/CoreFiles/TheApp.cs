@@ -385,6 +385,11 @@ namespace GALVAFEN.CoreFiles
 
         public SaveTallyHttpClient()
         {
+            // WMI's process traces exist on Windows only.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                return;
+            }
             try
             {
                 m_ProcessStartWatcher = new ManagementEventWatcher(new WqlEventQuery("SELECT * FROM Win32_ProcessStartTrace"));
