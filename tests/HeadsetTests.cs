@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using GALVAFEN;
+using GALVAFEN.Common;
+using GALVAFEN.RemoteDisplay;
+using GALVAFEN.Utils;
+using Microsoft.Win32;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// What the app answers the headset over ZMQ, and the SteamVR files it edits and lists.
+    /// </summary>
+    [Collection("AppData")]
+    public class HeadsetTests
+    {
+        static JObject Ask(string request)
+        {
+            return JObject.Parse(ZMQSession.Instance.OnRequestRecvType(request));
+        }
+
+        [Fact]
+        public void ZmqRequests_AreAnsweredWithThePcNamePortsAndAudioSetting()
+        {
+            var name = Ask("{\"MessageType\":\"0406\",\"Body\":{}}");
+            Assert.Equal(200, (int)name["code"]);
+            Assert.Equal(Dns.GetHostName(), (string)name["body"]["PcName"]);
+
+            var ports = Ask("{\"MessageType\":\"0407\",\"Body\":{}}")["body"];
+            Assert.Equal(ALVR.ServerConfig.Instance.DriverConfig.ReceiveDataPort, (int)ports["receiveDataPort"]);
+            Assert.Equal(ALVR.ServerConfig.Instance.DriverConfig.listenPort, (int)ports["alvrPort"]);
+
+            Assert.Equal("False", (string)Ask("{\"MessageType\":\"0401\"}")["body"]["AudioConfig"]);
+            Assert.Equal(200, (int)Ask("not json")["code"]);
+        }
+
+        [Fact]
+        public void ZmqSessionEvents_ReachTheDevicePage()
+        {
+            string connected = null;
+            var disconnected = new ManualResetEventSlim();
+            Action<string> onConnected = ip => connected = ip;
+            Action onDisconnected = () => disconnected.Set();
+            ZMQSession.Instance.ASessionConnected += onConnected;
+            ZMQSession.Instance.ASessionDisConnected += onDisconnected;
+            try
+            {
+                Ask("{\"MessageType\":\"0405\",\"Body\":{\"ip\":\"10.1.2.3\"}}");
+                Ask("{\"MessageType\":\"0002\",\"Body\":{\"reason\":\"user\"}}");
+            }
+            finally
+            {
+                ZMQSession.Instance.ASessionConnected -= onConnected;
+                ZMQSession.Instance.ASessionDisConnected -= onDisconnected;
+            }
+            Assert.Equal("10.1.2.3", connected);
+            Assert.True(GlobalParameters.Instance.IsSupportZMQ);
+            Assert.True(disconnected.Wait(5000));
+        }
+
+        [Fact]
+        public void PortConfig_ReportsFailureWhenTheHeadsetCannotBeReached()
+        {
+            Assert.False(ZMQSession.Instance.SendPortConfigAsync().Result);
+        }
+
+        [Fact]
+        public void SteamVrSettingsAndGameList_ComeFromTheSteamFolderInTheRegistry()
+        {
+            string steam = Path.Combine(Path.GetTempPath(), "steam-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(steam, "config"));
+            string settings = Path.Combine(steam, "config", "steamvr.vrsettings");
+            File.WriteAllText(settings, "{\"steamvr\":{\"activateMultipleDrivers\":false},\"driver_valrevio_vr\":{},\"driver_psvrnolo\":{},\"driver_lighthouse\":{}}");
+            File.WriteAllText(Path.Combine(steam, "config", "steamapps.vrmanifest"),
+                "{\"applications\":[{\"app_key\":\"steam.app.2\",\"url\":\"steam://launch/2\",\"strings\":{\"en_us\":{\"name\":\"Zed\"}}},{\"app_key\":\"steam.app.1\",\"url\":\"steam://launch/1\",\"strings\":{\"en_us\":{\"name\":\"Alpha\"}}}]}");
+            using (var key = Registry.CurrentUser.CreateSubKey(@"Software\Valve\Steam"))
+            {
+                key.SetValue("SteamPath", steam.Replace('\\', '/'));
+            }
+            CommonHelper.steamapps = null;
+            CommonHelper.local_addcinema = null;
+            try
+            {
+                SteamVRSettingManager.CheckMutiHandDriver();
+                SteamVRSettingManager.CheckEnableValrevioServerDriver();
+                var cleaned = JObject.Parse(File.ReadAllText(settings));
+                Assert.True((bool)cleaned["steamvr"]["activateMultipleDrivers"]);
+                Assert.Null(cleaned["driver_valrevio_vr"]);
+                Assert.Null(cleaned["driver_psvrnolo"]);
+                Assert.NotNull(cleaned["driver_lighthouse"]);
+
+                var games = Ask("{\"MessageType\":\"0400\"}")["body"];
+                Assert.True((bool)games["IsGameListEnd"]);
+                Assert.Equal(new[] { "VR Cinema", "Alpha", "SteamVR", "Zed" }, games["applications"].Select(a => (string)a["strings"]["en_us"]["name"]));
+                Assert.True(File.Exists(Path.Combine(steam, "config", "appconfig.json")));
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(@"Software\Valve\Steam");
+                CommonHelper.steamapps = null;
+                CommonHelper.local_addcinema = null;
+            }
+        }
+    }
+}
