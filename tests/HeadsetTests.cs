@@ -78,6 +78,7 @@ namespace Tests
             File.WriteAllText(settings, "{\"steamvr\":{\"activateMultipleDrivers\":false},\"driver_valrevio_vr\":{},\"driver_psvrnolo\":{},\"driver_lighthouse\":{}}");
             File.WriteAllText(Path.Combine(steam, "config", "steamapps.vrmanifest"),
                 "{\"applications\":[{\"app_key\":\"steam.app.2\",\"url\":\"steam://launch/2\",\"strings\":{\"en_us\":{\"name\":\"Zed\"}}},{\"app_key\":\"steam.app.1\",\"url\":\"steam://launch/1\",\"strings\":{\"en_us\":{\"name\":\"Alpha\"}}}]}");
+            bool hadValve = Registry.CurrentUser.OpenSubKey(@"Software\Valve") != null;
             using (var key = Registry.CurrentUser.CreateSubKey(@"Software\Valve\Steam"))
             {
                 key.SetValue("SteamPath", steam.Replace('\\', '/'));
@@ -101,7 +102,7 @@ namespace Tests
             }
             finally
             {
-                Registry.CurrentUser.DeleteSubKeyTree(@"Software\Valve\Steam");
+                Registry.CurrentUser.DeleteSubKeyTree(hadValve ? @"Software\Valve\Steam" : @"Software\Valve");
                 CommonHelper.steamapps = null;
                 CommonHelper.local_addcinema = null;
             }
