@@ -55,7 +55,10 @@ namespace GALVAFEN.Dialogs
             return button;
         }
 
-        protected static string Text(string key)
+        /// <summary>
+        /// The string resource of that key, or the key when there is none.
+        /// </summary>
+        public static string Text(string key)
         {
             return Application.Current?.TryFindResource(key) as string ?? key;
         }

@@ -33,7 +33,6 @@ namespace GALVAFEN.Pages
                 return;
             }
             m_Started = true;
-            TheApp.TheWifiDevPage = DevPage;
             DevPage.InitDevListeners();
             m_StatusTimer.Start();
         }

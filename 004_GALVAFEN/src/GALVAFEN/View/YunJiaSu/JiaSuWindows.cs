@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using GALVAFEN.Common;
+using GALVAFEN.Dialogs;
 
 namespace GALVAFEN.View.YunJiaSu
 {
@@ -19,7 +20,7 @@ namespace GALVAFEN.View.YunJiaSu
             ResizeMode = ResizeMode.NoResize;
             WindowStartupLocation = WindowStartupLocation.CenterScreen;
             Title = CommonHelper.ExeName;
-            Body.Children.Add(new TextBlock { Text = Text(textKey), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 0, 0, 12) });
+            Body.Children.Add(new TextBlock { Text = MessageDialog.Text(textKey), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 0, 0, 12) });
             Content = Body;
             Closing += (s, e) =>
             {
@@ -30,15 +31,10 @@ namespace GALVAFEN.View.YunJiaSu
 
         protected Button AddButton(string textKey, Action click)
         {
-            var button = new Button { Content = Text(textKey), MinWidth = 90, Margin = new Thickness(0, 4, 0, 0), HorizontalAlignment = HorizontalAlignment.Right };
+            var button = new Button { Content = MessageDialog.Text(textKey), MinWidth = 90, Margin = new Thickness(0, 4, 0, 0), HorizontalAlignment = HorizontalAlignment.Right };
             button.Click += (s, e) => click();
             Body.Children.Add(button);
             return button;
-        }
-
-        protected static string Text(string key)
-        {
-            return Application.Current?.TryFindResource(key) as string ?? key;
         }
     }
 
@@ -101,7 +97,7 @@ namespace GALVAFEN.View.YunJiaSu
 
         private JiaSuTip() : base("StrJiaSuTip")
         {
-            var notAgain = new CheckBox { Content = Text("StrNotAgain") };
+            var notAgain = new CheckBox { Content = MessageDialog.Text("StrNotAgain") };
             Body.Children.Add(notAgain);
             AddButton("StrOK", () =>
             {
