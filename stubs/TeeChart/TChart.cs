@@ -12,8 +12,6 @@ namespace Steema.TeeChart.WPF
 {
     public class LegendItem
     {
-        public string Text { get; set; }
-
         /// <summary>
         /// Where the item's symbol was last drawn.
         /// </summary>
@@ -56,7 +54,7 @@ namespace Steema.TeeChart.WPF
                 dc.DrawRectangle(brush, null, symbol);
                 var text = new FormattedText(Series[i].Title ?? "", CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface("Segoe UI"), 11, Brushes.Black, 1.0);
                 dc.DrawText(text, new Point(symbol.Right + 2, 2));
-                Legend.Items.Add(new LegendItem { Text = Series[i].Title, SymbolRectangle = symbol });
+                Legend.Items.Add(new LegendItem { SymbolRectangle = symbol });
                 left = symbol.Right + text.Width + 10;
             }
             var points = Series.SelectMany(s => s.Points).ToList();

@@ -12,6 +12,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using GALVAFEN.Common;
 using GALVAFEN.DataMode;
+using GALVAFEN.DataRecords;
 using GALVAFEN.Model;
 using GALVAFEN.RemoteDisplay;
 using GALVAFEN.Utils;
@@ -49,6 +50,7 @@ namespace GALVAFEN.CoreFiles
         {
             TheDriverManager = new DriverManager();
             TheValrevioManager = new ValrevioManager();
+            TheValrevioManager.StartValrevioDevice();
             TheSaveTallyHttpClient = new SaveTallyHttpClient();
             try
             {
@@ -358,6 +360,8 @@ namespace GALVAFEN.CoreFiles
             GlobalParameters.Instance.IsLeftHandConnected = data.LeftHand.TrackPos.Status != 0;
             GlobalParameters.Instance.IsRightHandConnected = data.RightHand.TrackPos.Status != 0;
             GlobalParameters.Instance.IsBaseConnected = data.BaseStation.Battery != 0;
+            _ = DataStatistics.Instance.ValrevioHareware.GetInfo(GlobalParameters.Instance.IsBaseConnected ? 1 : 0,
+                GlobalParameters.Instance.IsLeftHandConnected ? 1 : 0, GlobalParameters.Instance.IsRightHandConnected ? 1 : 0);
             if (IsFirstData)
             {
                 IsFirstData = false;

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using GalaSoft.MvvmLight;
-using GALVAFEN.Common;
 using GALVAFEN.RemoteDisplay;
 
 namespace GALVAFEN.ViewModel
@@ -70,18 +69,5 @@ namespace GALVAFEN.ViewModel
             new SonicDeviceItemViewModel("left"),
             new SonicDeviceItemViewModel("right"),
         };
-
-        public bool IsConnected => GlobalParameters.Instance.CurrentConnectIp == "127.0.0.1" && GlobalParameters.Instance.CurrentConnectStatus == EButtonShowStatus.eConnected;
-
-        private SonicDeviceStatusViewModel()
-        {
-            GlobalParameters.Instance.PropertyChanged += (s, e) =>
-            {
-                if (e.PropertyName == nameof(GlobalParameters.CurrentConnectIp) || e.PropertyName == nameof(GlobalParameters.CurrentConnectStatus))
-                {
-                    RaisePropertyChanged(nameof(IsConnected));
-                }
-            };
-        }
     }
 }

@@ -34,18 +34,12 @@ namespace RenvoLor.Charts.Models
     public enum ConditionSpliceTypes
     {
         And,
-        Or,
     }
 
     public enum ConditionJudgmentTypes
     {
         Equal,
-        NotEqual,
         Greater,
-        GreaterOrEqual,
-        Less,
-        LessOrEqual,
-        Contains,
     }
 
     public enum SupportDataTypes
@@ -60,25 +54,19 @@ namespace RenvoLor.Charts.Models
         Year,
         Month,
         Day,
-        Hour,
-        Minute,
         Second,
     }
 
     public enum PercenptionTypes
     {
         None,
-        Percent,
     }
 
     public enum CountModes
     {
         None,
         Sum,
-        Count,
-        Average,
         Max,
-        Min,
     }
 
     public enum OrderTypes
@@ -91,15 +79,11 @@ namespace RenvoLor.Charts.Models
     public enum LevelTypes
     {
         None,
-        Parent,
-        Child,
     }
 
     public enum UserTypes
     {
         None,
-        XAxis,
-        YAxis,
     }
 
     public enum QueryTypes
