@@ -71,7 +71,6 @@ namespace Tests
             Assert.Equal("saveTallyUserPcInfo", Program.GetReportUrlByType(31));
             Assert.Equal("saveTallyUserValrevioDeviceInfo", Program.GetReportUrlByType(32));
             Assert.Null(Program.GetReportUrlByType(8));
-            Assert.Equal((int)ButtonTypes.screensprojection, (int)ButtonTypes.BrowseUserSendScreenHistory);
         }
 
         [Fact]

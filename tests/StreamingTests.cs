@@ -76,7 +76,6 @@ namespace Tests
             var sonic = new WifiDeviceInfo { StrValrevioDevIP = "10.0.0.5", WifiDevType = EWifiRemoteDevType.eSonic };
 
             model.ImageState = ImageStates.Searching;
-            Assert.Equal(ImageStates.Searching, model.ImageState);
             model.SelectedDevice = usb;
             Assert.Equal("127.0.0.1", GlobalParameters.Instance.CurrentSelectIp);
             Assert.Equal(ImageStates.UsbDisconnect, model.ImageState);

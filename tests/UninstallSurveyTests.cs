@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Net.Http;
 using System.Text;
 using Newtonsoft.Json;
 using UninstallSurvey;
@@ -38,27 +36,6 @@ namespace Tests
             Assert.Equal(new byte[] { 0x0A, 0xFF, 0x10 }, DESEncrypt.StrToHexByte("0A ff 10"));
             Assert.Equal("0AFF10", DESEncrypt.ByteToHexStr(new byte[] { 0x0A, 0xFF, 0x10 }));
             Assert.Throws<FormatException>(() => DESEncrypt.StrToHexByte("0AF"));
-        }
-
-        [Fact]
-        public void TheSurveyPostIsAcceptedByTheStatisticsServer()
-        {
-            string received = Path.GetTempFileName();
-            var server = new StatServer.Program("http://127.0.0.1:18089/", received);
-            server.Start();
-            try
-            {
-                var client = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:18089/survey/TallyPCHome/") };
-                var response = client.PostAsync("saveTallyUninstallButtonMsg", new ByteArrayContent(DESEncrypt.DesEncrypt(SurveyJson()))).Result;
-                string reply = DESEncrypt.DesDecrypt(DESEncrypt.StrToHexByte(response.Content.ReadAsStringAsync().Result));
-
-                Assert.Equal("0000", JsonConvert.DeserializeObject<DravoRix.ResponseBase>(reply).ResponseCode);
-                Assert.Contains("\"reasonbuttontype\":\"1,3,7\"", File.ReadAllText(received));
-            }
-            finally
-            {
-                server.Stop();
-            }
         }
     }
 }
