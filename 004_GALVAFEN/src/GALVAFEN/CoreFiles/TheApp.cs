@@ -43,8 +43,8 @@ namespace GALVAFEN.CoreFiles
         internal static SaveTallyHttpClient TheSaveTallyHttpClient { get; private set; }
 
         /// <summary>
-        /// Builds the managers and the headset link before the main window is created, and starts
-        /// answering the headset's ZMQ requests.
+        /// Builds the managers, starts the tracking device and the headset link before the main window
+        /// is created, and starts answering the headset's ZMQ requests.
         /// </summary>
         public static void InitTheApp()
         {
