@@ -59,11 +59,11 @@ namespace Tests
             Assert.Equal(12, text.size);
             var camera = list[1];
             Assert.Equal("cam0", camera.src);
-            Assert.Equal(new[] { 0, 675 * 2, 1600, 450 * 2 }, new[] { camera.x, camera.y, camera.width, camera.height });
+            Assert.Equal(new[] { 0, 0, 1600, 450 * 2 }, new[] { camera.x, camera.y, camera.width, camera.height });
             Assert.Equal(1, camera.zOrder);
             var video = list[0];
             Assert.Equal(Path.Combine(Images, "ic-default-video.png"), video.src);
-            Assert.Equal(new[] { 0, 112 * 2, 1600, 900 }, new[] { video.x, video.y, video.width, video.height });
+            Assert.Equal(new[] { 0, 0, 1600, 900 }, new[] { video.x, video.y, video.width, video.height });
             Assert.Equal(0, video.zOrder);
         }
 
@@ -112,6 +112,12 @@ namespace Tests
             Raise(topLeft, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
             Raise(topLeft, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 500, 500, 0));
             Assert.Equal(new Point(100, 100), box.Location);
+            Raise(topLeft, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+
+            box.SetBounds(100, 100, 200, 100);
+            Raise(topLeft, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+            Raise(topLeft, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, -20, -10, 0));
+            Assert.Equal(new Rectangle(80, 90, 220, 110), box.Bounds);
         }
 
         [Fact]

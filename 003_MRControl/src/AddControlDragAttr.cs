@@ -93,6 +93,7 @@ namespace MRControl
 
 		private void Audiobtn_Click(object sender, EventArgs e)
 		{
+			Audiobtn.BackgroundImage.Dispose();
 			if (AudioOn)
 			{				
 				AudioOn = false;
@@ -116,8 +117,13 @@ namespace MRControl
 			r.Inflate(-3, -3);
 			e.Graphics.DrawEllipse(Pens.BlanchedAlmond, r);
 			r.Inflate(-3, -3);
-			p.AddEllipse(r);
-			b.Region = new Region(p);
+			// The button keeps its size, so the region is set once; setting it again would repaint.
+			if (b.Region == null)
+			{
+				p.AddEllipse(r);
+				b.Region = new Region(p);
+			}
+			p.Dispose();
 		}
 
 		/// <summary>
@@ -348,21 +354,20 @@ namespace MRControl
 						// at 140.
 						left = (normalLeft + e.X) < (normalLeft + normalWidth - ControlMinSize) ? (normalLeft + e.X) : (normalLeft + normalWidth - ControlMinSize);
 						top = (normalTop + e.Y) < (normalTop + normalHeight - ControlMinSize) ? (normalTop + e.Y) : (normalTop + normalHeight - ControlMinSize);
-						// Width comes from CurrControl.Left, the bounds before this move, not from
-						// the new left computed above.
-						width = normalLeft + normalWidth - CurrControl.Left;
-						height = normalTop + normalHeight - CurrControl.Top;
+						// Width and height come from the new left and top, so the opposite edges stay put.
+						width = normalLeft + normalWidth - Math.Max(left, 0);
+						height = normalTop + normalHeight - Math.Max(top, 0);
 						break;
 					case 1:
 						top = (normalTop + e.Y) < (normalTop + normalHeight - ControlMinSize) ? (normalTop + e.Y) : (normalTop + normalHeight - ControlMinSize);
-						height = normalTop + normalHeight - CurrControl.Top;
+						height = normalTop + normalHeight - Math.Max(top, 0);
 						break;
 					case 2:
 						// Right and bottom edges grow from the stored size and never go below
 						// ControlMinSize.
 						width = normalWidth + e.X > ControlMinSize ? normalWidth + e.X : ControlMinSize;
 						top = (normalTop + e.Y) < (normalTop + normalHeight - ControlMinSize) ? (normalTop + e.Y) : (normalTop + normalHeight - ControlMinSize);
-						height = normalTop + normalHeight - CurrControl.Top;
+						height = normalTop + normalHeight - Math.Max(top, 0);
 						break;
 					case 3:
 						width = normalWidth + e.X > ControlMinSize ? normalWidth + e.X : ControlMinSize;
@@ -376,12 +381,12 @@ namespace MRControl
 						break;
 					case 6:
 						left = (normalLeft + e.X) < (normalLeft + normalWidth - ControlMinSize) ? (normalLeft + e.X) : (normalLeft + normalWidth - ControlMinSize);
-						width = normalLeft + normalWidth - CurrControl.Left;
+						width = normalLeft + normalWidth - Math.Max(left, 0);
 						height = normalHeight + e.Y > ControlMinSize ? normalHeight + e.Y : ControlMinSize;
 						break;
 					case 7:
 						left = (normalLeft + e.X) < (normalLeft + normalWidth - ControlMinSize) ? (normalLeft + e.X) : (normalLeft + normalWidth - ControlMinSize);
-						width = normalLeft + normalWidth - CurrControl.Left;
+						width = normalLeft + normalWidth - Math.Max(left, 0);
 						break;
 					default:
 						break;

@@ -47,9 +47,7 @@ namespace MRControl
         {
             foreach (var item in listcontrolsattr)
             {
-                // Matches by Name, not by reference. Every other item with the same Name keeps its
-                // labels, such as all "picture" boxes or all unnamed labels.
-                if (item.CurrControl.Name != control.Name)
+                if (item.CurrControl != control)
                 {
                     item.LabsVisible = false;
                 }
@@ -82,6 +80,8 @@ namespace MRControl
             }
             // Runs even when the control is not in listcontrolsattr.
             Controls.Remove(control);
+            control.BackgroundImage?.Dispose();
+            control.Dispose();
         }
 
         public void AddText(string txt, float fontsize, string color)
@@ -159,7 +159,7 @@ namespace MRControl
                 Size = new Size(Parent.Width, pheight),
                 MaximumSize = new Size(Parent.Width, Parent.Height),
                 AutoSize = true,
-                Location = new Point(0, pheight + pheight / 2),
+                Location = new Point(0, Math.Max(0, Math.Min(pheight + pheight / 2, Parent.Height - pheight))),
                 BackgroundImage = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resource/Image/" + image)),
                 BackgroundImageLayout = ImageLayout.Stretch,
             };
@@ -184,7 +184,7 @@ namespace MRControl
                 Size = new Size(Parent.Width, pheight),
                 MaximumSize = new Size(Parent.Width, Parent.Height),
                 AutoSize = true,
-                Location = new Point(0, pheight / 4),
+                Location = new Point(0, Math.Max(0, Math.Min(pheight / 4, Parent.Height - pheight))),
                 BackgroundImage = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resource/Image/" + image)),
                 BackgroundImageLayout = ImageLayout.Stretch,
             };
@@ -398,6 +398,7 @@ namespace MRControl
                 int sourHeight = sourImage.Height;
                 if (sourHeight == destHeight && sourWidth == destWidth)
                 {
+                    sourImage.Dispose();
                     return 1;
                 }
                 int X = 0, Y = 0;
