@@ -169,6 +169,7 @@ namespace UninstallSurvey
 						catch (Exception ex)
 						{
 						}
+						client.Dispose();
 					}
 					catch (Exception ex)
 					{
