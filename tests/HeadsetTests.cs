@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -67,6 +68,69 @@ namespace Tests
         public void PortConfig_ReportsFailureWhenTheHeadsetCannotBeReached()
         {
             Assert.False(ZMQSession.Instance.SendPortConfigAsync().Result);
+        }
+
+        /// <summary>
+        /// Puts a shell script in adb's place that logs its arguments and prints the given device
+        /// lines for "devices -l" and the given app version for "pm dump".
+        /// </summary>
+        static string FakeAdb(string devices, string appVersion)
+        {
+            string log = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".log");
+            string adb = Path.Combine(AdbHelper.ExeFolder, "adb.exe");
+            File.WriteAllText(adb, "#!/bin/sh\necho \"$*\" >> " + log + "\ncase \"$*\" in\n" +
+                "*devices*) printf 'List of devices attached\\n" + devices + "\\n';;\n" +
+                "*'pm dump'*) printf 'Packages:\\n    versionName=" + appVersion + "\\n    flags=[ ]\\n';;\nesac\n");
+            Process.Start("chmod", "+x \"" + adb + "\"").WaitForExit();
+            return log;
+        }
+
+        [Fact]
+        public void AdbDeviceId_IsTheFirstOnlineSerial_AndNullWithNoDevice()
+        {
+            try
+            {
+                FakeAdb("", "1.0");
+                Assert.Null(AdbHelper.GetDeviceId());
+                FakeAdb("OLD1 offline\\nSER123 device usb:1-1 product:sonic", "1.0");
+                Assert.Equal("SER123", AdbHelper.GetDeviceId());
+            }
+            finally
+            {
+                File.Delete(Path.Combine(AdbHelper.ExeFolder, "adb.exe"));
+            }
+        }
+
+        [Fact]
+        public void WiredSetup_ForwardsTheAudioPortOnlyForAHeadsetAppAfter1_6_100()
+        {
+            int audio = ALVR.ServerConfig.Instance.DriverConfig.ReceiveAudioPort;
+            Directory.CreateDirectory(Path.Combine(AdbHelper.ExeFolder, "Configs"));
+            foreach (string config in new[] { "portTransfer.json", "proxyServer_pc.json" })
+            {
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Configs", config), Path.Combine(AdbHelper.ExeFolder, "Configs", config), true);
+            }
+            Func<string, string> forwardedAfterPush = version =>
+            {
+                string log = FakeAdb("SER123 device", version);
+                AdbHelper.PushProxyFilesAsync();
+                string data = "forward tcp:" + ALVR.ServerConfig.Instance.DriverConfig.ReceiveDataPort + " ";
+                for (int i = 0; i < 100 && !(File.Exists(log) && File.ReadAllText(log).Contains(data)); i++)
+                {
+                    Thread.Sleep(100);
+                }
+                Thread.Sleep(500);
+                return File.ReadAllText(log);
+            };
+            try
+            {
+                Assert.DoesNotContain("forward tcp:" + audio + " ", forwardedAfterPush("1.6.9"));
+                Assert.Contains("forward tcp:" + audio + " tcp:" + audio, forwardedAfterPush("1.10.0"));
+            }
+            finally
+            {
+                File.Delete(Path.Combine(AdbHelper.ExeFolder, "adb.exe"));
+            }
         }
 
         [Fact]

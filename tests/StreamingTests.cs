@@ -51,6 +51,32 @@ namespace Tests
         }
 
         [Fact]
+        public void GraphicsCardList_IsCopiedFromTheAssets_AndAFailedCopyDoesNotBlockTheNextRead()
+        {
+            string copy = Path.Combine(AppDataFixture.LocalAppData, CommonHelper.ExeName, "Graphicscard.json");
+            if (File.Exists(copy))
+            {
+                File.Delete(copy);
+            }
+            string workingFolder = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Path.GetTempPath();
+            try
+            {
+                Assert.ThrowsAny<IOException>(() => CommonHelper.GetRootGraphicsCards(true));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = workingFolder;
+            }
+
+            RootGraphicsCards cards = null;
+            var reader = new System.Threading.Thread(() => cards = CommonHelper.GetRootGraphicsCards(true)) { IsBackground = true };
+            reader.Start();
+            Assert.True(reader.Join(5000));
+            Assert.NotEmpty(cards.pchGraphicsCardsInfo);
+        }
+
+        [Fact]
         public void DriverSettings_KeepOtherSectionsAndTakeTheChannelsAndNetwork()
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "default.vrsettings");

@@ -37,7 +37,7 @@ namespace GALVAFEN
 
             if (e.IsTerminating)
             {
-                Shutdown();
+                Dispatcher.Invoke(() => Shutdown());
             }
         }
 

@@ -321,7 +321,9 @@ namespace GALVAFEN
                 return MOCollection;
             }
             LogHelper.Loginfo.Info("不存在MOCollection 重新查找赋值");
-            MOCollection = new List<XianKaInfo>();
+            // The list is cached only once the query has completed, so a failed query is tried
+            // again on the next call.
+            var list = new List<XianKaInfo>();
             using (ManagementObjectSearcher searcher =
             new ManagementObjectSearcher("select * from Win32_VideoController"))
             {
@@ -337,12 +339,13 @@ namespace GALVAFEN
 
                         D3DInfoitem.DriverVersion = (item["DriverVersion"] as string);    //得到显示驱动版本号
 
-                        MOCollection.Add(D3DInfoitem);
+                        list.Add(D3DInfoitem);
 
                     }
 
                 }
             }
+            MOCollection = list;
             return MOCollection;
         }
 
@@ -364,40 +367,45 @@ namespace GALVAFEN
                 return RGC;
             }
             m.WaitOne();
-
-            string config_path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-                    CommonHelper.ExeName);
-
-            string filepathname = Path.Combine(config_path, "Graphicscard.json");
-            //遍历读出来的Json文件
-            #region
-
-            if (!Directory.Exists(config_path))
-            {
-                Directory.CreateDirectory(config_path);
-            }
-
-            if (!File.Exists(filepathname))
-            {
-                File.Copy(@"Assets\Graphicscard.json", filepathname);
-            }
             try
             {
-                string strReadJson = File.ReadAllText(filepathname);
-                if (string.IsNullOrEmpty(strReadJson))
+                string config_path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+                        CommonHelper.ExeName);
+
+                string filepathname = Path.Combine(config_path, "Graphicscard.json");
+                //遍历读出来的Json文件
+                #region
+
+                if (!Directory.Exists(config_path))
+                {
+                    Directory.CreateDirectory(config_path);
+                }
+
+                if (!File.Exists(filepathname))
+                {
+                    File.Copy(@"Assets\Graphicscard.json", filepathname);
+                }
+                try
+                {
+                    string strReadJson = File.ReadAllText(filepathname);
+                    if (string.IsNullOrEmpty(strReadJson))
+                    {
+                        File.Copy(@"Assets\Graphicscard.json", filepathname, true);
+                        strReadJson = File.ReadAllText(filepathname);
+                    }
+                    RGC = (RootGraphicsCards)JsonConvert.DeserializeObject(strReadJson, typeof(RootGraphicsCards));
+                }
+                catch (Exception e)
                 {
                     File.Copy(@"Assets\Graphicscard.json", filepathname, true);
-                    strReadJson = File.ReadAllText(filepathname);
+                    RGC = (RootGraphicsCards)JsonConvert.DeserializeObject(File.ReadAllText(filepathname), typeof(RootGraphicsCards));
+                    LogHelper.WriteLog("读取本地显卡文件转换成对象出现问题,拷贝新文件再转换", e);
                 }
-                RGC = (RootGraphicsCards)JsonConvert.DeserializeObject(strReadJson, typeof(RootGraphicsCards));
             }
-            catch (Exception e)
+            finally
             {
-                File.Copy(@"Assets\Graphicscard.json", filepathname, true);
-                RGC = (RootGraphicsCards)JsonConvert.DeserializeObject(File.ReadAllText(filepathname), typeof(RootGraphicsCards));
-                LogHelper.WriteLog("读取本地显卡文件转换成对象出现问题,拷贝新文件再转换", e);
+                m.ReleaseMutex();
             }
-            m.ReleaseMutex();
 
             #endregion
             //按照显卡字符长度降序
@@ -715,9 +723,11 @@ namespace GALVAFEN
                     {
                         //下载存档
                         LogHelper.Loginfo.Info(string.Format("查询广告 5/{0} 下载广告图片{1}", total, adnow.picurl));
-                        var bitmap = System.Drawing.Image.FromStream((
-                            (System.Net.HttpWebRequest)System.Net.WebRequest.Create(adnow.picurl)).GetResponse().GetResponseStream());
-                        bitmap.Save(path + "/" + adnow.id + ".jpg");
+                        using (var response = ((System.Net.HttpWebRequest)System.Net.WebRequest.Create(adnow.picurl)).GetResponse())
+                        using (var bitmap = System.Drawing.Image.FromStream(response.GetResponseStream()))
+                        {
+                            bitmap.Save(path + "/" + adnow.id + ".jpg");
+                        }
                     }
                     else
                     {
@@ -1444,7 +1454,7 @@ namespace GALVAFEN
             }
             catch (Exception t)
             {
-                Console.WriteLine("ExceptionOccurred:{ 0},{ 1}", t.Message, t.StackTrace.ToString());
+                Console.WriteLine("ExceptionOccurred:{0},{1}", t.Message, t.StackTrace.ToString());
                 // Callers hand this null to StringReader, which throws inside their try, so a
                 // failed command reads as no data.
                 return null;
@@ -1489,6 +1499,7 @@ namespace GALVAFEN
                 clyerKey.SetValue(vrcompositorPath, "~ DISABLEDXMAXIMIZEDWINDOWEDMODE");
             }
             clyerKey.Close();
+            subKey.Close();
         }
         /// <summary>
         /// 获取PC机名
@@ -1604,10 +1615,11 @@ namespace GALVAFEN
         /// </summary>
         public static bool CheckIsTcpEnabled(int port)
         {
+            Socket server = null;
             try
             {
                 IPEndPoint ipen = new IPEndPoint(IPAddress.Any, port);
-                Socket server = new Socket(ipen.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+                server = new Socket(ipen.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                 server.Bind(ipen);
                 server.Listen(10);
                 server.Close();
@@ -1616,6 +1628,7 @@ namespace GALVAFEN
             }
             catch (Exception ex)
             {
+                server?.Close();
                 LogHelper.Logerror.Error($"checkport {port} ", ex);
             }
 
@@ -1624,10 +1637,11 @@ namespace GALVAFEN
 
         public static bool CheckIsUdpEnabled(int port)
         {
+            Socket server = null;
             try
             {
                 IPEndPoint ipen = new IPEndPoint(IPAddress.Any, port);
-                Socket server = new Socket(ipen.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
+                server = new Socket(ipen.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
                 server.Bind(ipen);
                 server.Close();
                 server.Dispose();
@@ -1635,6 +1649,7 @@ namespace GALVAFEN
             }
             catch (Exception ex)
             {
+                server?.Close();
                 LogHelper.Logerror.Error($"check udp port {port} ", ex);
             }
 
@@ -1806,6 +1821,7 @@ namespace GALVAFEN
 
                 //发送Ping
                 PingReply objPinReply = objPingSender.Send(strIpOrDName, intTimeout, buffer, objPinOptions);
+                objPingSender.Dispose();
 
                 string strInfo = objPinReply.Status.ToString();//状态
                 if (strInfo == "Success")

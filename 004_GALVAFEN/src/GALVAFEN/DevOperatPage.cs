@@ -952,9 +952,9 @@ namespace GALVAFEN
                     m_DriverConnect = true;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                LogHelper.Logerror.Error("连接命令发送失败", ex);
             }
             finally
             {
@@ -1062,6 +1062,8 @@ namespace GALVAFEN
                 switch (type)
                 {
                     case EButtonShowStatus.eDisConnected:
+                        // Every connect attempt that gives up shows this state, so it is over.
+                        m_IsConnecting = false;
                         ConnectButton.IsEnabled = true;
                         btnContent = FindResource("UserBootNew_18") as string;
                         ConnectButton.Content = btnContent;

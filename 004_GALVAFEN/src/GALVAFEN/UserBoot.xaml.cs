@@ -168,7 +168,7 @@ namespace GALVAFEN
         private void ShowWindow()
         {
             this.Close();
-            TheApp.TheMainWindow.Show();
+            TheApp.TheMainWindow?.Show();
         }
         //右上角关闭按钮点击事件处理
         private void OnCloseBtnClicked(object sender, RoutedEventArgs e)
@@ -565,7 +565,7 @@ namespace GALVAFEN
                 {
                     // Cards are examined in the order they are returned. The labels are
                     // overwritten for each card, so afterwards they show the card that ended the
-                    // loop, or the last card.
+                    // loop, or the last card; result 2 then puts back the last NVIDIA or Radeon card.
                     List<XianKaInfo> GPUlist = CommonHelper.GetManagementObject();
                     foreach (var item in GPUlist)
                     {
@@ -729,6 +729,9 @@ namespace GALVAFEN
                     this.s33.Visibility = Visibility.Hidden;
                     break;
                 case 2:
+                    // Later adapters overwrote the labels, so the outdated card is shown again.
+                    this.XIANKA.Text = gpuname;
+                    this.QUDONG.Text = supportedVerion;
                     this.s2.Visibility = Visibility.Visible;
                     this.s3.Visibility = Visibility.Hidden;
                     this.s22.Visibility = Visibility.Hidden;
@@ -783,10 +786,14 @@ namespace GALVAFEN
 
             // Reads the Windows caption through WMI. FirstOrDefault gives null when the query
             // returns no rows.
-            var name1 = new ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem")
-                .Get().Cast<ManagementObject>()
-                .Select(x => x.GetPropertyValue("Caption"))
-                .FirstOrDefault();
+            object name1;
+            using (var searcher = new ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem"))
+            using (var collection = searcher.Get())
+            {
+                name1 = collection.Cast<ManagementObject>()
+                    .Select(x => x.GetPropertyValue("Caption"))
+                    .FirstOrDefault();
+            }
 
             if (name1 != null)
             {
@@ -908,6 +915,7 @@ namespace GALVAFEN
 
             }
 
+            key?.Close();
             //SteamVR安装路径
             RegistryKey key1 = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey("vrmonitor\\Shell\\Open\\Command", false);
             // Without the vrmonitor handler, SteamVR is looked for at its default place inside the
@@ -990,6 +998,7 @@ namespace GALVAFEN
 
                 }
             }           
+            key1?.Close();
             // On any failure, index2next is relabelled UserBoot2_9 and the fail grid shows.
             // index2next_Click compares against that label to decide between retrying and moving
             // on.

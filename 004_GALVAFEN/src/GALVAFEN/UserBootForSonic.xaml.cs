@@ -69,7 +69,7 @@ namespace GALVAFEN
         private void ShowWindow()
         {
             this.Close();
-            TheApp.TheMainWindow.Show();
+            TheApp.TheMainWindow?.Show();
         }
 
         private void OnCloseBtnClicked(object sender, RoutedEventArgs e)
@@ -218,8 +218,8 @@ namespace GALVAFEN
 
                         var xianka = (xiankaName + xiankaDescription).ToLower();
                         // These two fields are overwritten for every card. After the scan they
-                        // hold the card where it stopped, and XIANKA.Text is then passed to the
-                        // display-output check.
+                        // hold the card where it stopped (result 2 puts back the last NVIDIA or
+                        // Radeon card), and XIANKA.Text is then passed to the display-output check.
                         this.XIANKA.Text = XianKaInfo.Name;
                         this.QUDONG.Text = xiankaDriverVersion;
                         LogHelper.Loginfo.Info("本机显卡" + xianka);
@@ -380,6 +380,9 @@ namespace GALVAFEN
                     s33.Visibility = Visibility.Hidden;
                     break;
                 case 2:
+                    // Later adapters overwrote the fields, so the outdated card is shown again.
+                    this.XIANKA.Text = shukatmpXianka;
+                    this.QUDONG.Text = shukatmpExpectedVersion;
                     s2.Visibility = Visibility.Visible;
                     s3.Visibility = Visibility.Hidden;
                     s22.Visibility = Visibility.Hidden;
@@ -426,10 +429,14 @@ namespace GALVAFEN
             }
 
 
-            var name = new System.Management.ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem")
-     .Get().Cast<System.Management.ManagementObject>()
-     .Select(x => x.GetPropertyValue("Caption"))
-     .FirstOrDefault();
+            object name;
+            using (var searcher = new System.Management.ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem"))
+            using (var collection = searcher.Get())
+            {
+                name = collection.Cast<System.Management.ManagementObject>()
+                    .Select(x => x.GetPropertyValue("Caption"))
+                    .FirstOrDefault();
+            }
 
 
             if (name != null)
@@ -548,6 +555,7 @@ namespace GALVAFEN
                 }
 
             }
+            key?.Close();
             var key1 = Registry.ClassesRoot.OpenSubKey(@"vrmonitor\Shell\Open\Command");
 
             if (key1 == null)
@@ -627,6 +635,7 @@ namespace GALVAFEN
                 }
 
             }
+            key1?.Close();
             if (first == false)
             {
                 // index2next_Click compares the button content with this same resource to decide

@@ -122,9 +122,9 @@ namespace GALVAFEN.Common {
                     result = result.Substring(0, result.IndexOf(Environment.NewLine));
                     LogHelper.Loginfo.Info("移动端galvafen版本为:" + result);
                     result = result.Substring(result.IndexOf('=') + 1);
-                    // Only a version string that String.Compare sorts after "1.6.100" enables
-                    // audio input.
-                    _supportAudioInput = String.Compare(result, "1.6.100") > 0;
+                    // Only a version after 1.6.100, compared part by part, enables audio input;
+                    // one that Version cannot parse keeps audio enabled.
+                    _supportAudioInput = new Version(result) > new Version("1.6.100");
                 }
             } catch (Exception) {
             }
@@ -363,6 +363,7 @@ namespace GALVAFEN.Common {
                 if (saveResult) {
                     LogHelper.Loginfo.Info("execute adb command:" + command + " result:" + sb.ToString());
                 }
+                process.Dispose();
                 return sb.ToString();
             } catch (Exception ex) {
                 LogHelper.Loginfo.Info("execute adb command:" + command + " 执行出错");
@@ -418,7 +419,7 @@ namespace GALVAFEN.Common {
             if (result == null) {
                 return false;
             } else {
-                return result.Contains(port.ToString());
+                return result.Contains("tcp:" + port + " ");
             }
         }
 
@@ -427,9 +428,9 @@ namespace GALVAFEN.Common {
                 return false;
             }
 
-            // A port counts as set up when its digits appear anywhere in the listing. A null
-            // listing counts as not set up.
-            return list != null && list.Contains(port.ToString());
+            // A port counts as set up when a listing line maps from it ("tcp:<port> " before the
+            // target). A null listing counts as not set up.
+            return list != null && list.Contains("tcp:" + port + " ");
         }
 
         /// <summary>
@@ -477,21 +478,24 @@ namespace GALVAFEN.Common {
 
             m_IsGettingId = true;
             try {
-                _getDeviceIdEventSlim.Reset();
+                // Each call has its own event and result, so a worker abandoned by an earlier
+                // timeout cannot answer this call.
+                var eventSlim = _getDeviceIdEventSlim = new ManualResetEventSlim();
+                string deviceId = null;
                 // The lookup runs on a pool thread so a hung adb can be abandoned after
-                // _adbTimeout. Its result is handed back through _connectedDeviceId.
+                // _adbTimeout.
                 ThreadPool.QueueUserWorkItem(o => {
-                    _connectedDeviceId = GetDeviceIdCore();
-                    _getDeviceIdEventSlim.Set();
+                    deviceId = _connectedDeviceId = GetDeviceIdCore();
+                    eventSlim.Set();
                 });
-                if (!_getDeviceIdEventSlim.Wait(_adbTimeout)) {
+                if (!eventSlim.Wait(_adbTimeout)) {
                     LogHelper.Loginfo.Info("*adb卡死了，杀掉所有的adb进程");
                     // Killing adb also ends the blocked "devices" read, which lets the pool thread
                     // finish.
                     KillAllAdbProcess();
                     return null;
                 }
-                return _connectedDeviceId;
+                return deviceId;
             } catch(Exception ex) {
                 LogHelper.Loginfo.Info("执行adb命令出错:" + ex.Message);
                 LogHelper.Logerror.Error("执行adb命令出错:" + ex.Message, ex);
@@ -522,7 +526,7 @@ namespace GALVAFEN.Common {
                     string line = reader.ReadLine();
                     if (line.StartsWith("List of devices attached")) {
                         startParseDevices = true;
-                    } else if (startParseDevices && !line.Contains("offline")) {
+                    } else if (startParseDevices && line.Trim() != "" && !line.Contains("offline")) {
                         var items=line.Split(' ');
                         var deviceId = items[0];
                         return deviceId;

@@ -27,7 +27,7 @@ namespace GALVAFEN.Common
         public Int32 cb;
         public string lpReserved;
         public string lpDesktop;
-        public int lpTitle;
+        public string lpTitle;
         public int dwX;
         public int dwY;
         public int dwXSize;
@@ -36,9 +36,9 @@ namespace GALVAFEN.Common
         public int dwYCountChars;
         public int dwFillAttribute;
         public int dwFlags;
-        public int wShowWindow;
-        public int cbReserved2;
-        public byte lpReserved2;
+        public short wShowWindow;
+        public short cbReserved2;
+        public IntPtr lpReserved2;
         public IntPtr hStdInput;
         public IntPtr hStdOutput;
         public IntPtr hStdError;

@@ -68,7 +68,10 @@ namespace GALVAFEN.Controls
                 {
                     m_QrCodeAdorner.SetPosition(relativeLocation);
                 }
-                adornerLayer.Add(m_QrCodeAdorner);
+                if (VisualTreeHelper.GetParent(m_QrCodeAdorner) == null)
+                {
+                    adornerLayer.Add(m_QrCodeAdorner);
+                }
             }
             else
             {

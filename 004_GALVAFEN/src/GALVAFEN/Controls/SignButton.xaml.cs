@@ -83,7 +83,12 @@ namespace GALVAFEN.Controls
         private void SignButton_Loaded(object sender, RoutedEventArgs e)
         {
             // 显示装饰层  
-            AdornerLayer.GetAdornerLayer(this).Add(new SignAdorner(this));
+            // A reload keeps the badge that the first load added.
+            var adornerLayer = AdornerLayer.GetAdornerLayer(this);
+            if (adornerLayer.GetAdorners(this) == null)
+            {
+                adornerLayer.Add(new SignAdorner(this));
+            }
         }
 
         /// <summary>  

@@ -163,6 +163,8 @@ namespace GALVAFEN.Dialogs
 				process.StartInfo = processStartInfo;
 				if (process.Start())
 				{
+					// The main window exists only once the updater is waiting for input.
+					process.WaitForInputIdle(5000);
 					SetForegroundWindow(process.MainWindowHandle);
 				}
 			}

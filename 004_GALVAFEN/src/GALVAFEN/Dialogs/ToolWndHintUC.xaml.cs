@@ -18,6 +18,7 @@ namespace GALVAFEN.Dialogs
 		{
 			InitializeComponent();
 			this.Width = width;
+			this.Height = height;
 			this.tb_nr.Text = content;
 			this.btn_next.Visibility = vis;
 			this.btn_next.Content = btncontent;

@@ -97,6 +97,7 @@ namespace GALVAFEN.RemoteDisplay
             // Clearing the flag stops both the receive loop and the discover loop.
             m_IsThreadReceiving = false;
             client.Dispose();
+            SendNoHelloClient.Close();
         }
 
 
@@ -167,13 +168,15 @@ namespace GALVAFEN.RemoteDisplay
                         break;
                     }
                 }
-                PerformanceCounter pc = new PerformanceCounter("Network Interface", "Bytes Total/sec", usedEaNetInterfaceName);//创建PerformanceCounter对象
-                // A rate counter's first NextValue has no earlier sample. The second, one second
-                // later, gives the average bytes per second over that second. The call blocks
-                // about one second.
-                pc.NextValue(); //初始化，必须调用一次
-                Thread.Sleep(1000); //暂停1秒，否则看不出值的变化
-                return pc.NextValue(); //获得值
+                using (PerformanceCounter pc = new PerformanceCounter("Network Interface", "Bytes Total/sec", usedEaNetInterfaceName))//创建PerformanceCounter对象
+                {
+                    // A rate counter's first NextValue has no earlier sample. The second, one second
+                    // later, gives the average bytes per second over that second. The call blocks
+                    // about one second.
+                    pc.NextValue(); //初始化，必须调用一次
+                    Thread.Sleep(1000); //暂停1秒，否则看不出值的变化
+                    return pc.NextValue(); //获得值
+                }
             }
             catch (Exception ee)
             {
@@ -584,18 +587,20 @@ namespace GALVAFEN.RemoteDisplay
                     {
                         LogHelper.Loginfo.Info($"接收到端口检测包 remoteIP={remoteIpEndPoint.Address} 13789");
                         // The echo runs on the thread pool so the receive loop is not held up by
-                        // the send.
+                        // the send. It keeps its own copy of the sender, which the next Receive
+                        // replaces.
+                        IPEndPoint prober = remoteIpEndPoint;
                         ThreadPool.QueueUserWorkItem(o =>
                         {
                             try
                             {
-                                LogHelper.Loginfo.Info($"回复端口检测包 remoteIP={remoteIpEndPoint.Address} 13789");
-                                client.Send(bytes, bytes.Length, remoteIpEndPoint);
+                                LogHelper.Loginfo.Info($"回复端口检测包 remoteIP={prober.Address} 13789");
+                                client.Send(bytes, bytes.Length, prober);
                             }
                             catch (Exception ee)
                             {
-                                LogHelper.Loginfo.Info($"接收到端口检测包 remoteIP={remoteIpEndPoint.Address} 13789 失败", ee);
-                                LogHelper.Loginfo.Error($"接收到端口检测包 remoteIP={remoteIpEndPoint.Address} 13789 失败", ee);
+                                LogHelper.Loginfo.Info($"接收到端口检测包 remoteIP={prober.Address} 13789 失败", ee);
+                                LogHelper.Loginfo.Error($"接收到端口检测包 remoteIP={prober.Address} 13789 失败", ee);
                             }
                         });
                         continue;
@@ -808,6 +813,7 @@ namespace GALVAFEN.RemoteDisplay
                     }
                     
                     sender.Send(m_DiscoverBytes, m_DiscoverBytes.Length, sendIpEndPoint);
+                    sender.Close();
                 }
             }
 

@@ -207,7 +207,7 @@ namespace GALVAFEN.RemoteDisplay
 
         string StartGame(ZmqRequest request)
         {
-            var url = request.Body["url"].ToString();
+            var url = request.Body["url"]?.ToString();
             LogHelper.Loginfo.Info($"zmq 正在启动游戏：" + url);
             ZmqResponse zmqResponse;
             if (string.IsNullOrEmpty(url))

@@ -27,8 +27,8 @@ namespace GALVAFEN.Utils
         public static int[] ResolutionIdealens = new int[] { 2160, 2160, 1600, 1440, 1080 };
         /// <summary>
         /// Picks the stream resolution. RenderIndex selects one of five entries (0-4) in the
-        /// per-model height table. Index 5 means a custom option from RenderIndexTwo, and -1 there
-        /// falls back to entry 0.
+        /// per-model height table. Index 5 means a custom option from RenderIndexTwo, and -1 there,
+        /// or a key that matches no option, falls back to entry 0.
         /// </summary>
         public static Resolution GetSolutionHeigt(EWifiRemoteDevType DevType)
         {
@@ -43,6 +43,7 @@ namespace GALVAFEN.Utils
                     if(resOp != null) {
                         return new Resolution(resOp.Width, resOp.Height);
                     }
+                    Index = 0;
                 } else {
                     Index = 0;
                 }

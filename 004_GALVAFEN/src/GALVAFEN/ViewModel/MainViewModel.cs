@@ -26,6 +26,7 @@ namespace GALVAFEN.ViewModel
                 if (m_DeviceCount != value)
                 {
                     m_DeviceCount = value;
+                    RaisePropertyChanged(() => DeviceCount);
                     // DeviceComboBoxEnabled depends on the count, so its binding has to be
                     // refreshed too.
                     RaisePropertyChanged("DeviceComboBoxEnabled");
