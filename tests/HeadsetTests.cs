@@ -110,12 +110,13 @@ namespace Tests
             {
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Configs", config), Path.Combine(AdbHelper.ExeFolder, "Configs", config), true);
             }
-            Func<string, string> forwardedAfterPush = version =>
+            string data = "forward tcp:" + ALVR.ServerConfig.Instance.DriverConfig.ReceiveDataPort + " ";
+            string audioForward = "forward tcp:" + audio + " tcp:" + audio;
+            Func<string, string, string> pushAndWaitFor = (version, line) =>
             {
                 string log = FakeAdb("SER123 device", version);
                 AdbHelper.PushProxyFilesAsync();
-                string data = "forward tcp:" + ALVR.ServerConfig.Instance.DriverConfig.ReceiveDataPort + " ";
-                for (int i = 0; i < 100 && !(File.Exists(log) && File.ReadAllText(log).Contains(data)); i++)
+                for (int i = 0; i < 100 && !(File.Exists(log) && File.ReadAllText(log).Contains(line)); i++)
                 {
                     Thread.Sleep(100);
                 }
@@ -124,8 +125,8 @@ namespace Tests
             };
             try
             {
-                Assert.DoesNotContain("forward tcp:" + audio + " ", forwardedAfterPush("1.6.9"));
-                Assert.Contains("forward tcp:" + audio + " tcp:" + audio, forwardedAfterPush("1.10.0"));
+                Assert.DoesNotContain(audioForward, pushAndWaitFor("1.6.9", data));
+                Assert.Contains(audioForward, pushAndWaitFor("1.10.0", audioForward));
             }
             finally
             {
