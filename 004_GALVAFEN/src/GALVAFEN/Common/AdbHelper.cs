@@ -460,7 +460,6 @@ namespace GALVAFEN.Common {
         }
 
         static bool m_IsGettingId=false;
-        static ManualResetEventSlim _getDeviceIdEventSlim = new ManualResetEventSlim();
         /// <summary>
         /// Returns null when adb is disabled, when another call is in progress, or on timeout, and
         /// "" on an exception. Otherwise it returns GetDeviceIdCore's result, which may itself be
@@ -480,12 +479,12 @@ namespace GALVAFEN.Common {
             try {
                 // Each call has its own event and result, so a worker abandoned by an earlier
                 // timeout cannot answer this call.
-                var eventSlim = _getDeviceIdEventSlim = new ManualResetEventSlim();
+                var eventSlim = new ManualResetEventSlim();
                 string deviceId = null;
                 // The lookup runs on a pool thread so a hung adb can be abandoned after
                 // _adbTimeout.
                 ThreadPool.QueueUserWorkItem(o => {
-                    deviceId = _connectedDeviceId = GetDeviceIdCore();
+                    deviceId = GetDeviceIdCore();
                     eventSlim.Set();
                 });
                 if (!eventSlim.Wait(_adbTimeout)) {
@@ -505,8 +504,6 @@ namespace GALVAFEN.Common {
 
             return "";
         }
-
-        static string _connectedDeviceId;
 
         static string GetDeviceIdCore() {
             try {
