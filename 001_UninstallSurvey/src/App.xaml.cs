@@ -17,7 +17,7 @@ namespace UninstallSurvey
 
 		public static void UpdateLanguage()
 		{
-			string requestedLanguage = @"Language\Chinese.xaml";
+			string requestedLanguage;
 			if (Thread.CurrentThread.CurrentCulture.Name.ToLower().Contains("zh-cn"))
 			{
 				requestedLanguage = @"Language\Chinese.xaml";
@@ -27,20 +27,20 @@ namespace UninstallSurvey
 				requestedLanguage = @"Language\English.xaml";
 			}
 
-			List<ResourceDictionary> mergerDictionary = new List<ResourceDictionary>();
+			List<ResourceDictionary> mergedDictionaries = new List<ResourceDictionary>();
 			foreach (ResourceDictionary dct in Current.Resources.MergedDictionaries)
 			{
-				mergerDictionary.Add(dct);
+				mergedDictionaries.Add(dct);
 			}
 
 			//查找需要替换的语言包
-			var originalLanguage = mergerDictionary.FirstOrDefault(d => d.Source.OriginalString.Equals(requestedLanguage));
+			var originalLanguage = mergedDictionaries.FirstOrDefault(d => d.Source.OriginalString.Equals(requestedLanguage));
 
 			//假如没有找到，则添加默认资源库（中文）
 			if (originalLanguage == null)
 			{
 				requestedLanguage = @"Language\Chinese.xaml";
-				originalLanguage = mergerDictionary.FirstOrDefault(d => d.Source.OriginalString.Equals(requestedLanguage));
+				originalLanguage = mergedDictionaries.FirstOrDefault(d => d.Source.OriginalString.Equals(requestedLanguage));
 			}
 
 			if (originalLanguage != null)

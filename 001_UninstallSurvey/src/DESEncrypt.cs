@@ -21,11 +21,11 @@ namespace UninstallSurvey
 			DESCryptoServiceProvider provider = new DESCryptoServiceProvider();
 			MemoryStream stream = new MemoryStream();
 
-			CryptoStream stream2 = new CryptoStream(stream, provider.CreateEncryptor(keys, keys), CryptoStreamMode.Write);
-			StreamWriter writer = new StreamWriter(stream2);
+			CryptoStream cryptoStream = new CryptoStream(stream, provider.CreateEncryptor(keys, keys), CryptoStreamMode.Write);
+			StreamWriter writer = new StreamWriter(cryptoStream);
 			writer.WriteLine(encryptString);
 			writer.Close();
-			stream2.Close();
+			cryptoStream.Close();
 
 			byte[] bytes = stream.ToArray();
 			stream.Close();
@@ -35,7 +35,7 @@ namespace UninstallSurvey
 
 		//DES解密字符串 
 		/// <summary> 
-		/// 揭秘 
+		/// 解密 
 		/// </summary> 
 		public static string DesDecrypt(byte[] CypherText)
 		{
@@ -47,14 +47,14 @@ namespace UninstallSurvey
 			MemoryStream stream = new MemoryStream(CypherText);
 
 			//CONVERT THAT TO CRYPTO STREAM 
-			CryptoStream stream2 = new CryptoStream(stream, provider.CreateDecryptor(keys, keys), CryptoStreamMode.Read);
+			CryptoStream cryptoStream = new CryptoStream(stream, provider.CreateDecryptor(keys, keys), CryptoStreamMode.Read);
 
 			//READ THAT NOW DECRYPTED STREAM 
-			StreamReader reader = new StreamReader(stream2);
-			string str2 = null;
+			StreamReader reader = new StreamReader(cryptoStream);
+			string text = null;
 			try
 			{
-				str2 = reader.ReadLine();
+				text = reader.ReadLine();
 			}
 			catch (Exception e)
 			{
@@ -62,9 +62,9 @@ namespace UninstallSurvey
 				return "";
 			}
 			reader.Close();
-			stream2.Close();
+			cryptoStream.Close();
 			stream.Close();
-			return str2;
+			return text;
 		}
 
 

@@ -62,7 +62,7 @@ namespace UninstallSurvey
 			{
 				ProcessStartInfo info = new ProcessStartInfo(appPath);
 				info.Arguments = " /SILENT /SUPPRESSMSGBOXES";
-				Process process = Process.Start(info);
+				Process.Start(info);
 			}
 			catch
 			{
@@ -85,40 +85,40 @@ namespace UninstallSurvey
 
 		private string GetReason()
 		{
-			StringBuilder stringB = new StringBuilder("");
+			StringBuilder reasons = new StringBuilder("");
 			if (m_ViewModel.IsReason01)
 			{
-				stringB.Append("1,");
+				reasons.Append("1,");
 			}
 			if (m_ViewModel.IsReason02)
 			{
-				stringB.Append("2,");
+				reasons.Append("2,");
 			}
 			if (m_ViewModel.IsReason03)
 			{
-				stringB.Append("3,");
+				reasons.Append("3,");
 			}
 			if (m_ViewModel.IsReason04)
 			{
-				stringB.Append("4,");
+				reasons.Append("4,");
 			}
 			if (m_ViewModel.IsReason05)
 			{
-				stringB.Append("5,");
+				reasons.Append("5,");
 			}
 			if (m_ViewModel.IsReason06)
 			{
-				stringB.Append("6,");
+				reasons.Append("6,");
 			}
 			if (m_ViewModel.IsReason07)
 			{
-				stringB.Append("7,");
+				reasons.Append("7,");
 			}
 
 			string resultReason = "";
-			if (stringB.Length > 1)
+			if (reasons.Length > 1)
 			{
-				resultReason = stringB.ToString(0, stringB.Length - 1);
+				resultReason = reasons.ToString(0, reasons.Length - 1);
 			}
 
 			return resultReason;
@@ -158,11 +158,11 @@ namespace UninstallSurvey
 							{
 								response.EnsureSuccessStatusCode();
 
-								string ret = await response.Content.ReadAsStringAsync();
-								if (ret.Length > 1)
+								string responseText = await response.Content.ReadAsStringAsync();
+								if (responseText.Length > 1)
 								{
-									string encrStr = DESEncrypt.DesDecrypt(DESEncrypt.StrToHexByte(ret));
-									Console.WriteLine("Rigister Logoff Res:" + encrStr);
+									string decrypted = DESEncrypt.DesDecrypt(DESEncrypt.StrToHexByte(responseText));
+									Console.WriteLine("Rigister Logoff Res:" + decrypted);
 								}
 							}
 						}
@@ -187,11 +187,11 @@ namespace UninstallSurvey
 			string retStr = "";
 			try
 			{
-				ManagementClass macAddr = new ManagementClass("Win32_NetworkAdapterConfiguration");
-				ManagementObjectCollection colInstances = macAddr.GetInstances();
+				ManagementClass adapterConfig = new ManagementClass("Win32_NetworkAdapterConfiguration");
+				ManagementObjectCollection colInstances = adapterConfig.GetInstances();
 				foreach (ManagementObject obj in colInstances)
 				{
-					if ((bool)obj["IPEnabled"] == true)
+					if ((bool)obj["IPEnabled"])
 					{
 						retStr = obj["MacAddress"].ToString();
 						break;
