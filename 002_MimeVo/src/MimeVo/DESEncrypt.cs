@@ -6,7 +6,7 @@ using System.Text;
 namespace MimeVo
 {
     /// <summary>
-    /// DES加密ji解密
+    /// DES加密及解密
     /// </summary>
     public sealed class DESEncrypt
     {
@@ -20,7 +20,6 @@ namespace MimeVo
         public static byte[] DesEncrypt(string encryptString)
         {
             byte[] rgbKey = Encoding.Default.GetBytes(key);
-            byte[] rgbIV = Encoding.Default.GetBytes(encryptString);
             DESCryptoServiceProvider dcsp = new DESCryptoServiceProvider();
             MemoryStream ms = new MemoryStream();
             CryptoStream cs = new CryptoStream(ms, dcsp.CreateEncryptor(rgbKey, rgbKey), CryptoStreamMode.Write);
@@ -28,9 +27,9 @@ namespace MimeVo
             sw.WriteLine(encryptString);
             sw.Close();
             cs.Close();
-            byte[] newBtye = ms.ToArray();
+            byte[] encrypted = ms.ToArray();
             ms.Close();
-            string newString = ByteToHexStr(newBtye);
+            string newString = ByteToHexStr(encrypted);
 
             return Encoding.Default.GetBytes(newString);
         }
@@ -85,8 +84,6 @@ namespace MimeVo
         public static byte[] StrToHexByte(string hexString)
         {
             hexString = hexString.Replace(" ", "");
-            if ((hexString.Length % 2) != 0)
-                hexString = hexString;
             byte[] returnBytes = new byte[hexString.Length / 2];
             for (int i = 0; i < returnBytes.Length; i++)
                 returnBytes[i] = Convert.ToByte(hexString.Substring(i * 2, 2), 16);

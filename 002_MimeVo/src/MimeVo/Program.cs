@@ -4,7 +4,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Collections.Generic;
 
 namespace MimeVo
@@ -13,8 +12,8 @@ namespace MimeVo
     {
         static void Main(string[] args)
         {
-            System.Threading.Mutex run = new System.Threading.Mutex(true, System.Diagnostics.Process.GetCurrentProcess().ProcessName, out bool ret);
-            if (!ret)
+            System.Threading.Mutex run = new System.Threading.Mutex(true, System.Diagnostics.Process.GetCurrentProcess().ProcessName, out bool createdNew);
+            if (!createdNew)
             {
                 System.Diagnostics.Process.GetCurrentProcess().Kill();
             }
@@ -66,7 +65,7 @@ namespace MimeVo
             }
         }
 
-        private static void AddNotnullkeys(Dictionary<string, string> dic, string url)
+        private static void AddNotNullKeys(Dictionary<string, string> dic, string url)
         {
             if (!dic.ContainsKey("nhversion"))
             {
@@ -103,8 +102,7 @@ namespace MimeVo
 
         public static bool PostData(string url, byte[] bytes)
         {
-            HttpWebRequest httpWebRequest = null;
-            httpWebRequest = (HttpWebRequest)WebRequest.Create(new Uri(url));
+            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(new Uri(url));
             httpWebRequest.Method = "POST";
             using (Stream stream = httpWebRequest.GetRequestStream())
             {
@@ -175,7 +173,7 @@ namespace MimeVo
                 {
                     var model = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(fileInfo));
 
-                    AddNotnullkeys(model, reportUrl);
+                    AddNotNullKeys(model, reportUrl);
                     foreach(var key in model.Keys.ToList())
                     {
                         if (model[key] == null) model[key] = "";
@@ -185,9 +183,6 @@ namespace MimeVo
                     try
                     {
                         string url = baseApiUrl + reportUrl;
-                        var client = new HttpClient();
-                        client.BaseAddress = new Uri(baseApiUrl);
-                        client.Timeout = new TimeSpan(0, 0, 5);
                         byte[] bytes = DESEncrypt.DesEncrypt(postInfo);
                         if (PostData(url, bytes))
                         {
