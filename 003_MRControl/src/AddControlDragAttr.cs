@@ -37,7 +37,7 @@ namespace MRControl
 
 		private Point downPoint;
 		private int normalLeft, normalTop, normalWidth, normalHeight;
-		private bool draging, isDown;
+		private bool dragging, isDown;
 
 		private bool CanDrag = true;
 		public bool AudioOn = true;
@@ -259,24 +259,24 @@ namespace MRControl
 				// e.Location is relative to the control, so the offset from downPoint is the mouse
 				// travel. For example, grabbing at (5,5) and moving to (12,9) shifts the control
 				// by (7,4).
-				var NLeft = CurrControl.Location.X + e.Location.X - downPoint.X;
-				var NTop = CurrControl.Location.Y + e.Location.Y - downPoint.Y;
+				var newLeft = CurrControl.Location.X + e.Location.X - downPoint.X;
+				var newTop = CurrControl.Location.Y + e.Location.Y - downPoint.Y;
 				// Each axis is checked separately against the grandparent's size, so a move that
 				// leaves on one axis still applies along the other.
-				if (NLeft >= 0 && NLeft + CurrControl.Width <= CurrControl.Parent.Parent.Width && NTop >= 0 && NTop + CurrControl.Height <= CurrControl.Parent.Parent.Height)
+				if (newLeft >= 0 && newLeft + CurrControl.Width <= CurrControl.Parent.Parent.Width && newTop >= 0 && newTop + CurrControl.Height <= CurrControl.Parent.Parent.Height)
 				{
-					CurrControl.Location = new Point(NLeft, NTop);
+					CurrControl.Location = new Point(newLeft, newTop);
 				}
 				else
 				{
-					if (NLeft >= 0 && NLeft + CurrControl.Width <= CurrControl.Parent.Parent.Width)
+					if (newLeft >= 0 && newLeft + CurrControl.Width <= CurrControl.Parent.Parent.Width)
 					{
-						CurrControl.Location = new Point(NLeft, CurrControl.Location.Y);
+						CurrControl.Location = new Point(newLeft, CurrControl.Location.Y);
 					}
 
-					if (NTop >= 0 && NTop + CurrControl.Height <= CurrControl.Parent.Parent.Height)
+					if (newTop >= 0 && newTop + CurrControl.Height <= CurrControl.Parent.Parent.Height)
 					{
-						CurrControl.Location = new Point(CurrControl.Location.X, NTop);
+						CurrControl.Location = new Point(CurrControl.Location.X, newTop);
 					}
 				}
 
@@ -290,22 +290,22 @@ namespace MRControl
 			{
 				// MouseUp repeats the same move so the last mouse position is applied before the
 				// handles are placed.
-				var NLeft = CurrControl.Location.X + e.Location.X - downPoint.X;
-				var NTop = CurrControl.Location.Y + e.Location.Y - downPoint.Y;
-				if (NLeft >= 0 && NLeft + CurrControl.Width <= CurrControl.Parent.Parent.Width && NTop >= 0 && NTop + CurrControl.Height <= CurrControl.Parent.Parent.Height)
+				var newLeft = CurrControl.Location.X + e.Location.X - downPoint.X;
+				var newTop = CurrControl.Location.Y + e.Location.Y - downPoint.Y;
+				if (newLeft >= 0 && newLeft + CurrControl.Width <= CurrControl.Parent.Parent.Width && newTop >= 0 && newTop + CurrControl.Height <= CurrControl.Parent.Parent.Height)
 				{
-					CurrControl.Location = new Point(NLeft, NTop);
+					CurrControl.Location = new Point(newLeft, newTop);
 				}
 				else
 				{
-					if (NLeft >= 0 && NLeft + CurrControl.Width <= CurrControl.Parent.Parent.Width)
+					if (newLeft >= 0 && newLeft + CurrControl.Width <= CurrControl.Parent.Parent.Width)
 					{
-						CurrControl.Location = new Point(NLeft, CurrControl.Location.Y);
+						CurrControl.Location = new Point(newLeft, CurrControl.Location.Y);
 					}
 
-					if (NTop >= 0 && NTop + CurrControl.Height <= CurrControl.Parent.Parent.Height)
+					if (newTop >= 0 && newTop + CurrControl.Height <= CurrControl.Parent.Parent.Height)
 					{
-						CurrControl.Location = new Point(CurrControl.Location.X, NTop);
+						CurrControl.Location = new Point(CurrControl.Location.X, newTop);
 					}
 				}
 				SetBarBounds();
@@ -327,7 +327,7 @@ namespace MRControl
 		{
 			// Remembers the bounds at press time; every move is computed from these, not from the
 			// current bounds.
-			draging = true;
+			dragging = true;
 			normalLeft = CurrControl.Left;
 			normalTop = CurrControl.Top;
 			normalWidth = CurrControl.Width;
@@ -342,7 +342,7 @@ namespace MRControl
 			int top = CurrControl.Top;
 			int height = CurrControl.Height;
 
-			if (draging)
+			if (dragging)
 			{
 				// Within a handle, e.X and e.Y are relative to that handle, so they act as the
 				// drag offset.
@@ -402,7 +402,7 @@ namespace MRControl
 		}
 		private void label_MouseUp(object sender, MouseEventArgs e)
 		{
-			draging = false;
+			dragging = false;
 			SetBarBounds();
 			LabsVisible = true;
 		}
@@ -423,23 +423,23 @@ namespace MRControl
 			int half = BarSize / 2;
 
 
-			var NLeft = new List<int>() { left + half, left + width / 2, left + width - half, left + width - half, left + width - half, left + width / 2, left + half, left + half };
-			var NTop = new List<int>() { top + half, top + half, top + half, top + height / 2, top + height - half, top + height - half, top + height - half, top + height / 2 };
+			var newLeft = new List<int>() { left + half, left + width / 2, left + width - half, left + width - half, left + width - half, left + width / 2, left + half, left + half };
+			var newTop = new List<int>() { top + half, top + half, top + half, top + height / 2, top + height - half, top + height - half, top + height - half, top + height / 2 };
 			for (int i = 0; i < labels.Length; i++)
 			{
 				if (i == 2)
 				{
-					deletebtn.SetBounds(NLeft[i] - 30 + half, NTop[i] + half, 30, 30);
+					deletebtn.SetBounds(newLeft[i] - 30 + half, newTop[i] + half, 30, 30);
 					deletebtn.BringToFront();
 				}
 				if (CanDrag)
 				{
-					labels[i].SetBounds(NLeft[i], NTop[i], BarSize, BarSize);
+					labels[i].SetBounds(newLeft[i], newTop[i], BarSize, BarSize);
 					labels[i].BringToFront();
 				}
 				if (i == 4 && Audiobtn != null)
 				{
-					Audiobtn.SetBounds(NLeft[i] - 30 + half, NTop[i] + half - 30, 30, 30);
+					Audiobtn.SetBounds(newLeft[i] - 30 + half, newTop[i] + half - 30, 30, 30);
 					Audiobtn.BringToFront();
 				}
 			}

@@ -112,23 +112,23 @@ namespace MRControl
             int bmHeight = im.Height;
             // Every Add method reads Parent, so the control must already be placed in a parent
             // before any of them is called.
-            int Width = Parent.Width;
-            int Height = Parent.Height;
+            int parentWidth = Parent.Width;
+            int parentHeight = Parent.Height;
 
             int height = 0;
             int width = 0;
 
             // Contain fit: the image is scaled to lie fully inside the parent. Example: a 400x400
             // image in an 800x450 parent becomes 450x450.
-            if (bmWidth * Height < bmHeight * Width)
+            if (bmWidth * parentHeight < bmHeight * parentWidth)
             {
-                height = Height;
-                width = bmWidth * Height / bmHeight;
+                height = parentHeight;
+                width = bmWidth * parentHeight / bmHeight;
             }
             else
             {
-                width = Width;
-                height = Width * bmHeight / bmWidth;
+                width = parentWidth;
+                height = parentWidth * bmHeight / bmWidth;
             }
             // 实例化容器
             PictureBox p = new PictureBox()
@@ -287,7 +287,7 @@ namespace MRControl
         private void SetAudioEvent()
         {
             // Flips the game-audio flag each time the drag attribute raises SetAudioEvent.
-            AudioOn = AudioOn?false:true;
+            AudioOn = !AudioOn;
         }
 
         /// <summary>
@@ -376,7 +376,7 @@ namespace MRControl
                 }
             }
 
-            if (AudioOn == true)
+            if (AudioOn)
             {
                 // Has no source or position fields set. Its presence alone signals that game audio
                 // is on.
@@ -387,11 +387,10 @@ namespace MRControl
             return inputListRoot;
         }
 
-        private int ZoomImage(Image bitmap, int destWidth, int destHeight, string path)
+        private int ZoomImage(Image sourImage, int destWidth, int destHeight, string path)
         {
             try
             {
-                System.Drawing.Image sourImage = bitmap;
                 int width = 0, height = 0;
                 //按比例缩放           
                 int sourWidth = sourImage.Width;
@@ -443,11 +442,6 @@ namespace MRControl
                 g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
                 g.DrawImage(sourImage, new System.Drawing.Rectangle(X, Y, width, height), 0, 0, sourImage.Width, sourImage.Height, System.Drawing.GraphicsUnit.Pixel);
                 g.Dispose();
-                //设置压缩质量       
-                System.Drawing.Imaging.EncoderParameters encoderParams = new System.Drawing.Imaging.EncoderParameters();
-                long[] quality = new long[] { 100 };
-                System.Drawing.Imaging.EncoderParameter encoderParam = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, quality);
-                encoderParams.Param[0] = encoderParam;
                 sourImage.Dispose();
                 destBitmap.Save(path);
                 destBitmap.Dispose();
