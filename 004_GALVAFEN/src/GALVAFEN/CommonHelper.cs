@@ -887,7 +887,7 @@ namespace GALVAFEN
             {
                 // A failed lookup is thrown as Win32Exception with the native error code rather
                 // than returning null, so callers must catch it.
-                throw new Win32Exception((int)result);
+                throw new Win32Exception(result);
             }
 
             foreach (var item in NetworkInterface.GetAllNetworkInterfaces())

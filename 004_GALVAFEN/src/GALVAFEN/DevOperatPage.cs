@@ -612,7 +612,7 @@ namespace GALVAFEN
         {
             foreach (WifiDeviceInfo item in GlobalParameters.Instance.ALLWifiDevList)
             {
-                if (item.IsUsbDefice == true)
+                if (item.IsUsbDefice)
                 {
                     continue;
                 }
@@ -869,35 +869,35 @@ namespace GALVAFEN
                         switch (key)
                         {
                             case "TotalPackets":
-                                if (int.TryParse(keyvalue[1].Replace("Packets", ""), out int temp))
+                                if (int.TryParse(keyvalue[1].Replace("Packets", ""), out int totalPackets))
                                 {
-                                    TotalPackets = temp;
-                                    TotalPackets1 = temp;
+                                    TotalPackets = totalPackets;
+                                    TotalPackets1 = totalPackets;
                                 }
                                 continue;
                             case "PacketsLostTotal":
-                                if (int.TryParse(keyvalue[1].Replace("Packets", ""), out int temp2))
+                                if (int.TryParse(keyvalue[1].Replace("Packets", ""), out int lostPackets))
                                 {
-                                    PacketsLostTotal = temp2;
-                                    PacketsLostTotal1 = temp2;
+                                    PacketsLostTotal = lostPackets;
+                                    PacketsLostTotal1 = lostPackets;
                                 }
                                 continue;
                             case "TotalLatency":
-                                if (double.TryParse(keyvalue[1].Replace("ms", ""), out double temp3))
+                                if (double.TryParse(keyvalue[1].Replace("ms", ""), out double renderTime))
                                 {
-                                    ScreenProjectionStatistics.Instance.RenderWatcher.Watch(temp3);
+                                    ScreenProjectionStatistics.Instance.RenderWatcher.Watch(renderTime);
                                 }
                                 continue;
                             case "TransportLatency":
-                                if (double.TryParse(keyvalue[1].Replace("ms", ""), out double temp4))
+                                if (double.TryParse(keyvalue[1].Replace("ms", ""), out double transportTime))
                                 {
-                                    ScreenProjectionStatistics.Instance.TransportExceptionWatcher.Watch(temp4);
+                                    ScreenProjectionStatistics.Instance.TransportExceptionWatcher.Watch(transportTime);
                                 }
                                 continue;
                             case "DecodeLatency":
-                                if (double.TryParse(keyvalue[1].Replace("ms", ""), out double temp5))
+                                if (double.TryParse(keyvalue[1].Replace("ms", ""), out double decodeTime))
                                 {
-                                    ScreenProjectionStatistics.Instance.DecodeExceptionWatcher.Watch( temp5);
+                                    ScreenProjectionStatistics.Instance.DecodeExceptionWatcher.Watch( decodeTime);
                                 }
                                 continue;
                             default:
@@ -1173,8 +1173,8 @@ namespace GALVAFEN
         {
             try
             {
-                string result1 = CommonHelper.cli.SendDirect("0216", "{}");
-                JObject jobj = (JObject)(JToken)JObject.Parse(result1);
+                string reply = CommonHelper.cli.SendDirect("0216", "{}");
+                JObject jobj = JObject.Parse(reply);
                 JToken jtk = jobj.SelectToken("$.body.channel");
                 if (jtk != null)
                 {
@@ -1303,7 +1303,7 @@ namespace GALVAFEN
             ThreadPool.QueueUserWorkItem(new WaitCallback(SaveConfig), curItem);
             SteamVRSettingManager.CheckEnableValrevioServerDriver();
             // The last argument is true only for the loopback (USB) connection.
-            CommonHelper.WriteEncoderConfig((int)Properties.Settings.Default.RenderIndex, Properties.Settings.Default.bitrate, strDevIP == "127.0.0.1");
+            CommonHelper.WriteEncoderConfig(Properties.Settings.Default.RenderIndex, Properties.Settings.Default.bitrate, strDevIP == "127.0.0.1");
             // No queued game means SteamVR is started. A game whose launch_type is neither "url"
             // nor "binary" leaves gameUrl empty, and then nothing is started.
             if (m_NeedStartGameItem == null)
@@ -1467,11 +1467,11 @@ namespace GALVAFEN
                     LogHelper.Loginfo.Info($"zmq cli.ConnectToServer {devItem.StrValrevioDevIP}  Result:{result}");
                     m_ConnectStatistic.ZmqConectRequest++;
                     LogHelper.Loginfo.Info($"连接统计：{m_ConnectStatistic}");
-                    string result2 = CommonHelper.cli.StartALVR();
-                    LogHelper.Loginfo.Info($"zmq cli.StartALVR Result:{result2}");
+                    string startResult = CommonHelper.cli.StartALVR();
+                    LogHelper.Loginfo.Info($"zmq cli.StartALVR Result:{startResult}");
                     try
                     {
-                        ZmqRequestInfo<ZMQStartALVRResult> zmqRequest = JsonConvert.DeserializeObject<ZmqRequestInfo<ZMQStartALVRResult>>(result2);
+                        ZmqRequestInfo<ZMQStartALVRResult> zmqRequest = JsonConvert.DeserializeObject<ZmqRequestInfo<ZMQStartALVRResult>>(startResult);
                         // Success needs Body.Result true. The audio config is sent before the
                         // session handling starts.
                         if (zmqRequest != null && zmqRequest.Body != null && zmqRequest.Body.Result)

@@ -583,35 +583,35 @@ namespace GALVAFEN {
                         // both strings, so the copied paths come out in lowercase. For example,
                         // base "C:\App\" and "C:\App\Logs\a.log" give "logs\a.log", which is
                         // copied to appDir\exe\logs\a.log.
-                        string temp1 = fileInfo.FullName.ToLower().Replace(AppDomain.CurrentDomain.BaseDirectory.ToLower(), "");
-                        string temp2 = Path.Combine(appDir, @"exe", temp1);//添加exe文件夹
-                        string temp3 = Path.GetDirectoryName(temp2);
-                        if (!Directory.Exists(temp3)) {
-                            Directory.CreateDirectory(temp3);
+                        string relativePath = fileInfo.FullName.ToLower().Replace(AppDomain.CurrentDomain.BaseDirectory.ToLower(), "");
+                        string targetPath = Path.Combine(appDir, @"exe", relativePath);//添加exe文件夹
+                        string targetDir = Path.GetDirectoryName(targetPath);
+                        if (!Directory.Exists(targetDir)) {
+                            Directory.CreateDirectory(targetDir);
                         }
-                        fileInfo.CopyTo(temp2, true);
+                        fileInfo.CopyTo(targetPath, true);
                     }
                 } catch (Exception e) {
                     LogHelper.Loginfo.Info("复制程序目录下的日志文件到临时目录失败", e);
                 }
                 //复制%localappdata%\galvafen文件夹下的日志文件到临时目录（数据中心安装的SDK生成的日志文件会被一起打包）
                 try {
-                    string temp = Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), CommonHelper.ExeName);
-                    DirectoryInfo localAppDataDirInfo = new DirectoryInfo(temp);
+                    string localAppDataDir = Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), CommonHelper.ExeName);
+                    DirectoryInfo localAppDataDirInfo = new DirectoryInfo(localAppDataDir);
                     foreach (FileInfo fileInfo in localAppDataDirInfo.GetFiles("*.log", SearchOption.AllDirectories)) {
-                        string temp1 = fileInfo.FullName.ToLower().Replace(temp.ToLower(), "");
+                        string relativePath = fileInfo.FullName.ToLower().Replace(localAppDataDir.ToLower(), "");
                         // The LocalAppData folder path has no trailing separator, so the remainder
                         // starts with "\". Path.Combine returns a rooted second argument
                         // unchanged, so without this trim appDir would be dropped.
-                        if (temp1.StartsWith(@"\")) {
-                            temp1 = temp1.Remove(0, 1);
+                        if (relativePath.StartsWith(@"\")) {
+                            relativePath = relativePath.Remove(0, 1);
                         }
-                        string temp2 = Path.Combine(appDir, temp1);
-                        string temp3 = Path.GetDirectoryName(temp2);
-                        if (!Directory.Exists(temp3)) {
-                            Directory.CreateDirectory(temp3);
+                        string targetPath = Path.Combine(appDir, relativePath);
+                        string targetDir = Path.GetDirectoryName(targetPath);
+                        if (!Directory.Exists(targetDir)) {
+                            Directory.CreateDirectory(targetDir);
                         }
-                        fileInfo.CopyTo(temp2, true);
+                        fileInfo.CopyTo(targetPath, true);
                     }
                 } catch (Exception e) {
                     LogHelper.Loginfo.Info(@"复制%localappdata%\galvafen文件夹下的日志文件到临时目录失败", e);
@@ -619,11 +619,11 @@ namespace GALVAFEN {
 
                 //复制\steam\logs\vrserver.txt文件到临时目录
                 try {
-                    string temp = ValrevioWpfCommon.CommonFun.GetSteamPath() + @"logs\vrserver.txt";
-                    if (File.Exists(temp)) {
-                        FileInfo fileInfo = new FileInfo(temp);
-                        string temp2 = Path.Combine(appDir, "vrserver.txt");
-                        fileInfo.CopyTo(temp2, true);
+                    string vrserverLog = ValrevioWpfCommon.CommonFun.GetSteamPath() + @"logs\vrserver.txt";
+                    if (File.Exists(vrserverLog)) {
+                        FileInfo fileInfo = new FileInfo(vrserverLog);
+                        string targetPath = Path.Combine(appDir, "vrserver.txt");
+                        fileInfo.CopyTo(targetPath, true);
                     }
                 } catch (Exception e) {
                     LogHelper.Loginfo.Info(@"复制steam\logs\vrserver.txt文件夹下的日志文件到临时目录失败", e);

@@ -116,7 +116,7 @@ namespace GALVAFEN
                     // Chooses which of the two lines in index 11's tab12s1 panel is shown. The
                     // second line shows for level-3 type 701, or for 702 when the language is
                     // en_US; every other type shows the first.
-                    if((int)Settings.Default.DeviceTypeLevel3 == 701 || ((int)Settings.Default.DeviceTypeLevel3 == 702 && Settings.Default.Language == "en_US"))
+                    if(Settings.Default.DeviceTypeLevel3 == 701 || (Settings.Default.DeviceTypeLevel3 == 702 && Settings.Default.Language == "en_US"))
                     {
                         this.vrMarchineLine1.Visibility = Visibility.Hidden;
                         this.vrMarchineLine2.Visibility = Visibility.Visible;
@@ -870,7 +870,7 @@ namespace GALVAFEN
                     }
                     else
                     {
-                        String str3333 = "";
+                        String steamExePath = "";
                         // The command is split on double quotes, and the first piece containing
                         // exe is taken as the path. For "C:\Steam\steam.exe" -- "%1" the pieces
                         // are an empty string, C:\Steam\steam.exe, -- and %1, so the second piece
@@ -882,14 +882,14 @@ namespace GALVAFEN
                         {
                             if (sjis[z].Contains("exe"))
                             {
-                                str3333 = sjis[z];
+                                steamExePath = sjis[z];
                                 break;
                             }
                         }
-                        SteamPath = str3333;
+                        SteamPath = steamExePath;
                         // Steam passes only when the extracted file exists on disk; otherwise the
                         // Steam download link is shown.
-                        if (File.Exists(str3333))
+                        if (File.Exists(steamExePath))
                         {
                             this.Steam.Text = Application.Current.Resources["UserBoot2_14"] as string;
                             s4.Visibility = Visibility.Visible;

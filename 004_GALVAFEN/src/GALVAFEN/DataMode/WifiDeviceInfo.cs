@@ -66,11 +66,11 @@ namespace GALVAFEN.DataMode
                 {
                     this.PNS.channel = "";
                 }
-                int temp = 0;
+                int alvrVersion = 0;
                 // A missing or non-numeric ALVRcode makes TryParse yield 0, so ALVRVersion becomes
                 // 0 rather than the default 1.
-                int.TryParse(szPhoneData.ALVRcode, out temp);
-                this.ALVRVersion = temp;
+                int.TryParse(szPhoneData.ALVRcode, out alvrVersion);
+                this.ALVRVersion = alvrVersion;
             }
             catch (Exception ex)
             {

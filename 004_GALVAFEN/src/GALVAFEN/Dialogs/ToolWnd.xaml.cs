@@ -111,17 +111,17 @@ namespace GALVAFEN.Dialogs
 			//统计
 			ClickVALREVIOToolkit clickVALREVIOToolkit = ClickVALREVIOToolkit.CreateStartInstance("诊断观察器");
 			DataStatistics.Instance.SaveBase(clickVALREVIOToolkit);
-			bool b = false;
-			// The scan keeps going after a match; b ends true if any process name equals the
+			bool isRunning = false;
+			// The scan keeps going after a match; isRunning ends true if any process name equals the
 			// tool's name exactly, including case.
 			foreach (Process pro in Process.GetProcesses())//遍历系统任务管理器中的进程
 			{
 				if (pro.ProcessName == "VALREVIO_PC Self-test tool")
 				{
-					b = true;
+					isRunning = true;
 				}
 			}
-			if (b == false)
+			if (isRunning == false)
 				Process.Start(AppDomain.CurrentDomain.BaseDirectory + @"\Demoscene\VALREVIO_PC Self-test tool.exe");
 		}
 
@@ -137,19 +137,19 @@ namespace GALVAFEN.Dialogs
 			DataStatistics.Instance.SaveBase(clickVALREVIOToolkit);
 
 			Properties.Settings.Default.FirmwareSignButton = false;
-			bool b = false;
+			bool isRunning = false;
 			foreach (Process pro in Process.GetProcesses())//遍历系统任务管理器中的进程
 			{
 				// The name is upper-cased before comparing, so this match ignores case, unlike the
 				// other launchers.
 				if (pro.ProcessName.ToUpper() == "VALREVIO_UPDATE")
 				{
-					b = true;
+					isRunning = true;
 				}
 			}
 			// Starts the updater only when none is running and its executable exists in the
 			// folder.
-			if (b == false && File.Exists((AppDomain.CurrentDomain.BaseDirectory + @"\VALREVIO_UPDATE\VALREVIO_UPDATE.exe")))
+			if (isRunning == false && File.Exists((AppDomain.CurrentDomain.BaseDirectory + @"\VALREVIO_UPDATE\VALREVIO_UPDATE.exe")))
 			{
 				Process process = new Process();//创建进程
 				// With the default shell execute, the bare file name is looked up in
@@ -196,15 +196,15 @@ namespace GALVAFEN.Dialogs
 				ClickVALREVIOToolkit clickVALREVIOToolkit = ClickVALREVIOToolkit.CreateStartInstance("一键修复");
 				DataStatistics.Instance.SaveBase(clickVALREVIOToolkit);
 
-				bool b = false;
+				bool isRunning = false;
 				foreach (Process pro in Process.GetProcesses())//遍历系统任务管理器中的进程
 				{
 					if (pro.ProcessName == "HomeRepair")
 					{
-						b = true;
+						isRunning = true;
 					}
 				}
-				if (b == false)
+				if (isRunning == false)
 				{
 					// The language setting is passed as the helper's only argument; any failure to
 					// start is swallowed by the catch below.
@@ -288,15 +288,15 @@ namespace GALVAFEN.Dialogs
 				//统计
 				ClickVALREVIOToolkit clickVALREVIOToolkit = ClickVALREVIOToolkit.CreateStartInstance("视频录制工具");
 				DataStatistics.Instance.SaveBase(clickVALREVIOToolkit);
-				bool b = false;
+				bool isRunning = false;
 				foreach (Process pro in Process.GetProcesses())//遍历系统任务管理器中的进程
 				{
 					if (pro.ProcessName == "MR")
 					{
-						b = true;
+						isRunning = true;
 					}
 				}
-				if (b == false)
+				if (isRunning == false)
 				{
 					Process.Start(AppDomain.CurrentDomain.BaseDirectory + @"\NOLOMR\MR.exe", Settings.Default.Language);
 				}

@@ -156,13 +156,13 @@ namespace GALVAFEN.RemoteDisplay
                 string usedEaNetInterfaceName = netInterfaceName;
                 PerformanceCounterCategory p = new PerformanceCounterCategory("Network Interface");
                 // A null interface name throws here and the method returns 0.
-                string s1 = RemoveSpecialCharacter(netInterfaceName);
+                string plainInterfaceName = RemoveSpecialCharacter(netInterfaceName);
                 foreach (string name in p.GetInstanceNames())
                 {
                     // Counter instance names may differ from the adapter name only in brackets and
                     // parentheses, so both the exact and the stripped forms are compared. If
                     // nothing matches, the given name is used as is.
-                    if (netInterfaceName == name || s1 == RemoveSpecialCharacter(name))
+                    if (netInterfaceName == name || plainInterfaceName == RemoveSpecialCharacter(name))
                     {
                         usedEaNetInterfaceName = name;
                         break;

@@ -159,7 +159,7 @@ namespace GALVAFEN.RemoteDisplay
             LogHelper.Loginfo.Info("zmq ReplyWifiChannel content= " + str);
             try
             {
-                var pageInfo = ((JToken)request.Body).SelectToken("pageInfo").Value<string>();
+                var pageInfo = request.Body.SelectToken("pageInfo").Value<string>();
                 DataRecords.DataStatistics.Instance.NetworkEnvironment.networkenvironment = request.Body.ToString();
                 DataStatistics.Instance.NetworkEnvironment.Save(pageInfo);
             }
@@ -197,7 +197,7 @@ namespace GALVAFEN.RemoteDisplay
         {
             ZmqResponse zmqResponse = ZmqResponse.CreateSuccessResponse();
             LogHelper.Loginfo.Info($"zmq 收到安卓发来的设置标高数据:{str} 调用SetHeadOriginPosition 开始");
-            ValrevioPosition valrevioPosition = ((JToken)request.Body).ToObject<ValrevioPosition>();
+            ValrevioPosition valrevioPosition = request.Body.ToObject<ValrevioPosition>();
             valrevioPosition.Y = -valrevioPosition.Y;
             ValrevioManager.SetPosition = new NVector3 { x = valrevioPosition.X, y = valrevioPosition.Y, z = valrevioPosition.Z };
             ValrevioDevice.SetHeadOriginPosition(valrevioPosition.X, valrevioPosition.Y, valrevioPosition.Z);

@@ -177,7 +177,7 @@ namespace GALVAFEN.Utils
             try
             {
                 string ChapterFilePath = CommonFun.GetSteamPath() + @"config\chaperone_info.vrchap";
-                JObject jChapterObj = (JObject)JsonConvert.DeserializeObject<JObject>(File.ReadAllText(ChapterFilePath));
+                JObject jChapterObj = JsonConvert.DeserializeObject<JObject>(File.ReadAllText(ChapterFilePath));
 
                 jChapterObj["universes"][0]["standing"]["translation"][2] = 0;
                 string OutPutPath = JsonConvert.SerializeObject(jChapterObj, Newtonsoft.Json.Formatting.Indented);
@@ -205,7 +205,7 @@ namespace GALVAFEN.Utils
 
             try
             {
-                JObject ChapterOBj = (JObject)JsonConvert.DeserializeObject<JObject>(File.ReadAllText(SteamChargteFile));
+                JObject ChapterOBj = JsonConvert.DeserializeObject<JObject>(File.ReadAllText(SteamChargteFile));
                 ChapterOBj["universes"][0]["standing"]["translation"][0] = 0;
                 ChapterOBj["universes"][0]["standing"]["translation"][1] = 0;
                 ChapterOBj["universes"][0]["standing"]["yaw"] = 0;
@@ -239,7 +239,7 @@ namespace GALVAFEN.Utils
                     return;
                 }
                 string ConfigFileFullPath = CommonFun.GetDriverPathALVR() + @"\resources\settings\default.vrsettings";
-                JObject jDriverConfObj = (JObject)JsonConvert.DeserializeObject<JObject>(File.ReadAllText(ConfigFileFullPath));
+                JObject jDriverConfObj = JsonConvert.DeserializeObject<JObject>(File.ReadAllText(ConfigFileFullPath));
                 // If the Valrevio_Global section is absent, this assignment throws and the catch
                 // below logs it.
                 jDriverConfObj["Valrevio_Global"]["TimeOffSetLeft"] = hmdOffset.LeftOffset;
