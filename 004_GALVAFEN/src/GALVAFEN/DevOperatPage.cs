@@ -238,7 +238,7 @@ namespace GALVAFEN
                         macip = CommonFun.GetMacAddr(),
                         userid = DataStatistics.Instance.UserId,
                         clicktime = CommonFun.GetNowFullString(),
-                        buttontype = 1,
+                        buttontype = (int)ButtonTypes.connect,
                         totalid = DataStatistics.Instance.StatisticsTotalId,
                         channel = (int)CommonHelper.GetEquipmentTypes(m_USBManager.m_EUType),
                         equipmenttype = CommonHelper.GetDeviceName(m_USBManager.m_EUType),
@@ -1252,7 +1252,7 @@ namespace GALVAFEN
                     macip = CommonFun.GetMacAddr(),
                     userid = DataStatistics.Instance.UserId,
                     clicktime = CommonFun.GetNowFullString(),
-                    buttontype = 1,
+                    buttontype = (int)ButtonTypes.connect,
                     totalid = DataStatistics.Instance.StatisticsTotalId,
                 };
             }
@@ -1843,7 +1843,7 @@ namespace GALVAFEN
                         macip = CommonFun.GetMacAddr(),
                         userid = DataStatistics.Instance.UserId,
                         clicktime = CommonFun.GetNowFullString(),
-                        buttontype = 1,
+                        buttontype = (int)ButtonTypes.connect,
                         totalid = DataStatistics.Instance.StatisticsTotalId,
                     };
                     OnConnectPhoneClicked();

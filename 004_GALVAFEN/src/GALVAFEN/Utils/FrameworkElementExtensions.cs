@@ -3,7 +3,7 @@ using System.Windows.Media;
 
 namespace GALVAFEN.Utils
 {
-    public static class FramewrokElementExtensions
+    public static class FrameworkElementExtensions
     {
         /// <summary>
         /// 递归向上查找父级元素
