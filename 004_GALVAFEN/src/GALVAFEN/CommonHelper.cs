@@ -635,7 +635,7 @@ namespace GALVAFEN
                 }
                 //发送POST数据请求服务器 
                 //获取服务器返回信息 
-                string content1 = string.Empty;
+                string responseText = string.Empty;
 
                 using (HttpWebResponse Response = httpWebRequest.GetResponse() as HttpWebResponse)
                 {
@@ -644,13 +644,13 @@ namespace GALVAFEN
                         using (var streamReader = new System.IO.StreamReader(
                 coming, System.Text.Encoding.UTF8))
                         {
-                            content1 = streamReader.ReadToEnd();
+                            responseText = streamReader.ReadToEnd();
                         }
                     }
                 }
-                LogHelper.Loginfo.Info(string.Format("查询广告 2/{0} 返回的数据是{1}", total, content1));
+                LogHelper.Loginfo.Info(string.Format("查询广告 2/{0} 返回的数据是{1}", total, responseText));
                 //已存在的
-                AdMsg msg = (AdMsg)JsonConvert.DeserializeObject(content1, typeof(AdMsg));
+                AdMsg msg = (AdMsg)JsonConvert.DeserializeObject(responseText, typeof(AdMsg));
 
                 NHGalvaFenSMS adnow = null;
                 //查询本地的广语ID

@@ -1701,12 +1701,12 @@ namespace GALVAFEN
             }
 
             //检测
-            string ss = CommonHelper.UnCompatibleProcess();
-            if (!string.IsNullOrEmpty(ss))
+            string incompatibleProcess = CommonHelper.UnCompatibleProcess();
+            if (!string.IsNullOrEmpty(incompatibleProcess))
             {
                 string str = FindResource("StrNotifyUncompatibleSoft") as string;
                 UserKonwnTemplate konwn = new UserKonwnTemplate();
-                konwn.SetContent(ss + " " + str);
+                konwn.SetContent(incompatibleProcess + " " + str);
                 konwn.ShowDialog();
                 LogHelper.Loginfo.Info("EButtonShowStatus.eDisConnected");
                 ShowValrevioConnectUI(EButtonShowStatus.eDisConnected);

@@ -705,10 +705,10 @@ namespace GALVAFEN {
             // The hint is placed 30 below the target button and centred on it. With the button at
             // x = 500, width 40, and a control width of 200, Left becomes 420. A target name is
             // chosen only for index 0 to 2.
-            var mm = Common.UIHelper.FindChild<Button>(this, txtName);
-            var position = mm.TransformToAncestor(Window.GetWindow(mm)).Transform(new Point(0, 0));
+            var targetButton = Common.UIHelper.FindChild<Button>(this, txtName);
+            var position = targetButton.TransformToAncestor(Window.GetWindow(targetButton)).Transform(new Point(0, 0));
             Canvas.SetTop(control, position.Y + 30);
-            Canvas.SetLeft(control, position.X - (control.Width - mm.ActualWidth) / 2);
+            Canvas.SetLeft(control, position.X - (control.Width - targetButton.ActualWidth) / 2);
             can.Children.Add(control);
             index++;
         }

@@ -860,8 +860,8 @@ namespace GALVAFEN
             {
                 try
                 {
-                    string a = (string)key.GetValue("");
-                    if (String.IsNullOrEmpty(a))
+                    string openCommand = (string)key.GetValue("");
+                    if (String.IsNullOrEmpty(openCommand))
                     {
                         this.Steam.Text = "";
                         success = false;
@@ -875,14 +875,14 @@ namespace GALVAFEN
                         // exe is taken as the path. For "C:\Steam\steam.exe" -- "%1" the pieces
                         // are an empty string, C:\Steam\steam.exe, -- and %1, so the second piece
                         // is chosen.
-                        String[] sjis = a.Split('"');
+                        String[] pieces = openCommand.Split('"');
 
 
-                        for (int z = 0; z < sjis.Length; z++)
+                        for (int z = 0; z < pieces.Length; z++)
                         {
-                            if (sjis[z].Contains("exe"))
+                            if (pieces[z].Contains("exe"))
                             {
-                                steamExePath = sjis[z];
+                                steamExePath = pieces[z];
                                 break;
                             }
                         }
@@ -955,9 +955,9 @@ namespace GALVAFEN
             {
                 try
                 {
-                    string a = (string)key1.GetValue("");
+                    string openCommand = (string)key1.GetValue("");
 
-                    if (String.IsNullOrEmpty(a))
+                    if (String.IsNullOrEmpty(openCommand))
                     {
                         refBtn_Copy1.Visibility = Visibility.Visible;
                         SteamVR.Text = "";
@@ -972,7 +972,7 @@ namespace GALVAFEN
                         // With no match, group 1 is empty and the relative path
                         // bin\win64\vrpathreg.exe is tested.
                         string pattern = @"^""(.+)bin\\([^\\]+)\\vrmonitor.exe"" ""%1""$";
-                        var filePath = Regex.Match(a, pattern).Groups[1].Value + @"bin\win64\vrpathreg.exe";
+                        var filePath = Regex.Match(openCommand, pattern).Groups[1].Value + @"bin\win64\vrpathreg.exe";
                         if (File.Exists(filePath))
                         {
                             refBtn_Copy1.Visibility = Visibility.Hidden;
@@ -1062,8 +1062,8 @@ namespace GALVAFEN
         private void refBtn_Copy1_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // Opens the SteamVR dialog modally; the guide waits until it closes.
-            SteamVr a = new SteamVr();
-            a.ShowDialog();
+            SteamVr steamVrDialog = new SteamVr();
+            steamVrDialog.ShowDialog();
         }
 
 

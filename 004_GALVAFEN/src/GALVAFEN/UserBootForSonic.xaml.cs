@@ -299,15 +299,15 @@ namespace GALVAFEN
                                         shuzhangshangban = xiankaDriverVersion;
                                         shuzhangfuwuqi = rootGraphicsCards.pchGraphicsCardsInfo[i].driveversion;
                                     }
-                                    var version1 = new Version(shuzhangshangban);
+                                    var localVersion = new Version(shuzhangshangban);
 
-                                    var version2 = new Version(shuzhangfuwuqi);
+                                    var serverVersion = new Version(shuzhangfuwuqi);
                                     s2.Visibility = Visibility.Visible;
-                                    LogHelper.Loginfo.Info("本机版本号" + version1 + "服务端版本号" + version2);
+                                    LogHelper.Loginfo.Info("本机版本号" + localVersion + "服务端版本号" + serverVersion);
                                     // Version compares each part as a number, so "536.100" counts
                                     // as newer than "536.99". A driver equal to the listed version
                                     // passes.
-                                    if (version1 >= version2)
+                                    if (localVersion >= serverVersion)
                                     {
                                         xiankaversionresult = 1;
                                         break;

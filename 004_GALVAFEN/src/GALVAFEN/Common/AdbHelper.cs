@@ -291,8 +291,8 @@ namespace GALVAFEN.Common {
 
                     // Both listings are taken once, before the loop, so mappings added during the
                     // loop are not seen by later checks.
-                    string listStr1 = ExecuteCommandReader("forward --list", cancellationToken);
-                    string listStr2 = ExecuteCommandReader("reverse --list", cancellationToken);
+                    string forwardList = ExecuteCommandReader("forward --list", cancellationToken);
+                    string reverseList = ExecuteCommandReader("reverse --list", cancellationToken);
 
                     foreach (var item in list) {
                         if (cancellationToken.IsCancellationRequested) {
@@ -302,10 +302,10 @@ namespace GALVAFEN.Common {
                         // Any direction other than "forward" is checked against the reverse
                         // listing.
                         if (item.Direction == "forward") {
-                            PortTransferOneNew(item.Direction, item.From, item.To, listStr1, cancellationToken);
+                            PortTransferOneNew(item.Direction, item.From, item.To, forwardList, cancellationToken);
 
                         } else {
-                            PortTransferOneNew(item.Direction, item.From, item.To, listStr2, cancellationToken);
+                            PortTransferOneNew(item.Direction, item.From, item.To, reverseList, cancellationToken);
                         }
                     }
                 } catch (Exception ex) {
