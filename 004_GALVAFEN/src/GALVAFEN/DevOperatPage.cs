@@ -1266,9 +1266,9 @@ namespace GALVAFEN
                 }
                 else
                 {
-                    // 100 is the channel used when the device has no PNS. When PNS exists, its
+                    // OTHER is the channel used when the device has no PNS. When PNS exists, its
                     // channel must be non-null for ToUpper.
-                    m_ClickConnect.channel = 100;
+                    m_ClickConnect.channel = (int)EquipmentTypes.OTHER;
                 }
             }
 
@@ -1290,7 +1290,7 @@ namespace GALVAFEN
             }
             else
             {
-                ScreenProjectionStatistics.Instance.equipmenttype = 100;
+                ScreenProjectionStatistics.Instance.equipmenttype = (int)EquipmentTypes.OTHER;
             }
             ValrevioDevice.SetHeadOriginPosition(1000, 1000, 1000);
             ValrevioManager.IsFirstData = true;
@@ -1630,7 +1630,7 @@ namespace GALVAFEN
                 }
                 else
                 {
-                    m_ClickConnect.channel = 100;
+                    m_ClickConnect.channel = (int)EquipmentTypes.OTHER;
                 }
             }
             GlobalParameters.Instance.CurrentConnectingIp = DevItem.StrValrevioDevIP;
